@@ -1,0 +1,93 @@
+using System.IO;
+using System.Text;
+using DalbeDex.Core.Modules._Experemental.Common.Args;
+using DalbeDex.Core.Modules._Experemental.FS.Args;
+using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+
+namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
+    /// <summary>
+    /// Text file object reading and writing through a lazily created reader and writer in the
+    /// chosen encoding.
+    /// </summary>
+    public class SP_FS_TEXT_FILE : SPFSFile {
+        private const int ENCODING_UTF8 = 4101;
+        private const int ENCODING_ASCII = 4102;
+        private const int SEEK_BEGIN = 4103;
+        private const int SEEK_END = 4105;
+
+        private readonly SP_ObjectProperty<int> _encoding;
+        private StreamReader _streamReader;
+        private StreamWriter _streamWriter;
+        private Encoding _textEncoding;
+
+        public SP_FS_TEXT_FILE(SP_Factory factory)
+            : base(factory) {
+            // Defaults to ASCII; the property handler keeps the cached encoding in step.
+            _encoding = RegisterProperty<int>("Encoding", ENCODING_ASCII);
+            _encoding.ValueChanged += (senders, args) => OnEncodingChanged();
+
+            OnEncodingChanged();
+        }
+
+        /// <summary>
+        /// Unknown encoding codes fall back to ASCII.
+        /// </summary>
+        protected virtual void OnEncodingChanged() {
+            switch(_encoding.Value) {
+                case ENCODING_UTF8: { _textEncoding = System.Text.Encoding.UTF8; break; }
+                case ENCODING_ASCII: { _textEncoding = System.Text.Encoding.ASCII; break; }
+                // A reader or writer already created keeps the encoding it was built with.
+                default: { _textEncoding = System.Text.Encoding.ASCII; break; }
+            }
+        }
+
+        public override void Dispose() {
+            if(_streamReader != null) {
+                _streamReader.Dispose();
+                _streamReader = null;
+            }
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Origin defaults to current position; unknown origin codes also mean current.
+        /// </summary>
+        public void Seek(SPFSSeekArgs args) {
+            var origin = SeekOrigin.Current;
+            if(args.Origin != null) {
+                switch(args.Origin.Value) {
+                    case SEEK_BEGIN: { origin = SeekOrigin.Begin; break; }
+                    case SEEK_END: { origin = SeekOrigin.End; break; }
+                }
+            }
+
+            // Offset is in characters, scaled by the maximum bytes per character; for UTF8, an
+            // offset of 3 becomes 3 * GetMaxByteCount(1) bytes.
+            var offset = args.Offset == null ? 0 : args.Offset.Value;
+            // Data buffered in an existing reader is not discarded, so reads after a seek can
+            // return stale text.
+            Stream.Seek(offset * _textEncoding.GetMaxByteCount(1), origin);
+        }
+
+        public string ReadLine() => GetReader().ReadLine();
+        public string ReadToEnd() => GetReader().ReadToEnd();
+
+        public void Write(SPFSTextWriteArgs args) => GetWriter().Write(args.Value);
+        public void WriteLine(SPFSTextWriteArgs args) => GetWriter().WriteLine(args.Value);
+
+        /// <summary>
+        /// Created once and reused; later encoding changes do not affect it.
+        /// </summary>
+        public StreamReader GetReader() {
+            if(_streamReader == null) _streamReader = new StreamReader(Stream, _textEncoding);
+            return _streamReader;
+        }
+
+        public StreamWriter GetWriter() {
+            if(_streamWriter == null) _streamWriter = new StreamWriter(Stream, _textEncoding);
+            return _streamWriter;
+        }
+
+        public SP_ObjectProperty<int> Encoding => _encoding;
+    }
+}

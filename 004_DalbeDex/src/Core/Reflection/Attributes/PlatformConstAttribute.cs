@@ -1,0 +1,11 @@
+using System;
+
+namespace DalbeDex.Core.Reflection.Attributes
+{
+    public class PlatformConstAttribute : Attribute
+    {
+        public PlatformConstAttribute() : base()
+        {
+        }
+    }
+}
