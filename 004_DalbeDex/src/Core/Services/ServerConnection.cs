@@ -10,7 +10,6 @@ using NLog;
 
 using DalbeDex.Core.Configurations;
 using DalbeDex.Core.Services.Adapters;
-using DalbeDex.Interfaces;
 using DalbeDex.Services.Dtos;
 using DalbeDex.Utils;
 using DalbeDex.Resources;
