@@ -6,7 +6,7 @@ using System.Windows;
 
 namespace DalbeDex.Resources
 {
-    public class LocalizableApp
+    public partial class LocalizableApp
     {
         private const string LANGUAGE_PATH = "pack://application:,,,/DalbeDex.Resources;component/lang.{0}.xaml";
         private const string DEFAULT_LANGUAGE = "en";
@@ -40,14 +40,6 @@ namespace DalbeDex.Resources
         public static List<LanguageState> Languages
         {
             get { return _languages; }
-        }
-
-
-        private static Consts _consts = new Consts();
-
-        public static Consts Consts
-        {
-            get { return _consts; }
         }
 
 
