@@ -73,7 +73,17 @@ namespace DalbeDex.Core.IO.Ports.Ble
 		private static int Init()
 		{
 			if (!_initialized.HasValue)
-				_initialized = BLE_InitLibraryInternal(DEFAULT_READ_BUFFER_SIZE);
+			{
+				try
+				{
+					_initialized = BLE_InitLibraryInternal(DEFAULT_READ_BUFFER_SIZE);
+				}
+				catch (DllNotFoundException)
+				{
+					// A machine without the native library has no BLE ports.
+					_initialized = BLE_NO_LIBRARY;
+				}
+			}
 
 			return _initialized.Value;
 		}
