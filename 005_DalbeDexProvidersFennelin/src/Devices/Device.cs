@@ -30,6 +30,14 @@ namespace DalbeDex.Providers.Fennelin.Devices
         /// </summary>
         private const int DEFAULT_BAUD_RATE = 38400;
         /// <summary>
+        /// Used for the settings a script leaves out: one byte per cell, and chunks that a
+        /// length byte can carry and that stay whole cells of every size.
+        /// </summary>
+        private const int DEFAULT_ADDRESS_BITS = 1;
+        private const int DEFAULT_MESSAGE_TIMEOUT = 500;
+        private const int DEFAULT_RESEND_COUNT = 3;
+        private const int DEFAULT_MAX_DATA_LENGTH = 128;
+        /// <summary>
         /// Size of every request and reply header: signature, three address bytes, length byte and
         /// a zero byte.
         /// </summary>
@@ -208,6 +216,11 @@ namespace DalbeDex.Providers.Fennelin.Devices
 
             _syncRoot = new object();
             _tasks = new List<UpdateTask>();
+
+            AddressBits = DEFAULT_ADDRESS_BITS;
+            MessageTimeout = DEFAULT_MESSAGE_TIMEOUT;
+            ResendCount = DEFAULT_RESEND_COUNT;
+            MaxDataLength = DEFAULT_MAX_DATA_LENGTH;
         }
         #endregion
 
@@ -236,7 +249,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
         /// Queues a read from the device into the local copy. length is in bytes and step is a
         /// progress-callback interval in percent, where null means only the final callback fires.
         /// </summary>
-        public void BufferUpdate(int region, int start, int length, int? step, LuaFunction callback = null)
+        public virtual void BufferUpdate(int region, int start, int length, int? step, LuaFunction callback = null)
         {
             // Starts the worker lazily on first use; later calls reuse the same thread.
             ThreadStart();
@@ -250,7 +263,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
         /// Queues a write of the local copy to the device. The arguments mean the same as in
         /// BufferUpdate.
         /// </summary>
-        public void DeviceUpdate(int region, int start, int length, int? step, LuaFunction callback = null)
+        public virtual void DeviceUpdate(int region, int start, int length, int? step, LuaFunction callback = null)
         {
             ThreadStart();
             lock (_syncRoot)

@@ -1,6 +1,7 @@
 using System;
 using NLua;
 using DalbeDex.Luas;
+using DalbeDex.Providers.Fennelin.Modules;
 
 namespace DalbeDex.Providers.Fennelin.Devices
 {
@@ -33,7 +34,8 @@ namespace DalbeDex.Providers.Fennelin.Devices
         public Region(Device owner, int number, int offset, int length, byte[] byteOrder16, byte[] byteOrder32)
         {
             _owner = owner;
-            Bits = _owner.AddressBits;
+            // ADDRESS_BITS_32 (3) stands for 4-byte cells; 1 and 2 are the byte counts themselves.
+            Bits = _owner.AddressBits == FennelinModule.ADDRESS_BITS_32 ? 4 : _owner.AddressBits;
             Number = number;
             Offset = offset;
             Length = length;

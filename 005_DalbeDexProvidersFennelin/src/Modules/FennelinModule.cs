@@ -352,8 +352,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
         public int RegionState(int handle, int start, int length)
         {
             var region = this.Handles.Get<Region>(handle);
-            region.GetState(start, length);
-            return 0;
+            return region.GetState(start, length);
         }
 
         [PlatformFunction]
