@@ -81,9 +81,9 @@ namespace DalbeDex.UI.FennelinCanvas
             this.msgTitle.Text = args.Header ?? style.GetString("Header") ?? string.Empty;
             this.msgMessage.Text = args.Message ?? string.Empty;
 
-            // Any icon name that does not parse as a FontAwesomeIcon gives no icon, and
-            // StartShowing then collapses the icon.
-            FontAwesomeIcon? icon = Enum.TryParse(style.GetString("Icon"), out FontAwesomeIcon iconEnum)
+            // The script's icon comes before the style's. Any icon name that does not parse as a
+            // FontAwesomeIcon gives no icon, and StartShowing then collapses the icon.
+            FontAwesomeIcon? icon = Enum.TryParse(args.icon ?? style.GetString("Icon"), out FontAwesomeIcon iconEnum)
                 ? iconEnum as FontAwesomeIcon?
                 : null;
             this.msgIcon.Icon = icon ?? FontAwesomeIcon.None;

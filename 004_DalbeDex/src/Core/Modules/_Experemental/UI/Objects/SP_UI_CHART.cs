@@ -1,3 +1,4 @@
+using NLua;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
 using DalbeDex.Core.Modules._Experemental.UI.Controls.Charts;
 
@@ -11,6 +12,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
         #region PROPERTIES
         private readonly SP_ObjectProperty<string> _xFormat;
         private readonly SP_ObjectProperty<bool> _compressPoints;
+        private readonly SP_ObjectProperty<bool> _tags;
+        private readonly SP_ObjectProperty<LuaFunction> _onTagAdd;
+        private readonly SP_ObjectProperty<LuaFunction> _onTagUpdate;
+        private readonly SP_ObjectProperty<LuaFunction> _onTagRemove;
         #endregion
 
         public SP_UI_CHART(SP_Factory factory, SPChartControl control)
@@ -21,6 +26,22 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
 
             _compressPoints = RegisterProperty<bool>(nameof(CompressPoints), false);
             _compressPoints.ValueChanged += (sender, args) => Control.Content.CompressPoints = args.NewValue;
+
+            // Tags lets a double click add, edit or remove a tag; the chart queues the callbacks
+            // on the platform.
+            Control.Content.Platform = factory.Platform;
+
+            _tags = RegisterProperty<bool>(nameof(Tags), false);
+            _tags.ValueChanged += (sender, args) => Control.Content.Tags = args.NewValue;
+
+            _onTagAdd = RegisterProperty<LuaFunction>(nameof(OnTagAdd), null);
+            _onTagAdd.ValueChanged += (sender, args) => Control.Content.OnTagAdd = args.NewValue;
+
+            _onTagUpdate = RegisterProperty<LuaFunction>(nameof(OnTagUpdate), null);
+            _onTagUpdate.ValueChanged += (sender, args) => Control.Content.OnTagUpdate = args.NewValue;
+
+            _onTagRemove = RegisterProperty<LuaFunction>(nameof(OnTagRemove), null);
+            _onTagRemove.ValueChanged += (sender, args) => Control.Content.OnTagRemove = args.NewValue;
 
             SetStyle(DefaultStyle);
         }
@@ -41,6 +62,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
         #region PROPERTIES
         public SP_ObjectProperty<string> XFormat => _xFormat;
         public SP_ObjectProperty<bool> CompressPoints => _compressPoints;
+        public SP_ObjectProperty<bool> Tags => _tags;
+        public SP_ObjectProperty<LuaFunction> OnTagAdd => _onTagAdd;
+        public SP_ObjectProperty<LuaFunction> OnTagUpdate => _onTagUpdate;
+        public SP_ObjectProperty<LuaFunction> OnTagRemove => _onTagRemove;
         #endregion
     }
 }

@@ -35,7 +35,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
                 _onValueChnaged.Raise(null, Control.Value);
             };
             // Scripts find the event by this registered name, spelled exactly as written here.
-            _onValueChnaged = RegisterEventProperty("OnValueChnaged", SPUIModule.ON_VALUE_CHANGED);
+            _onValueChnaged = RegisterEventProperty("OnValueChanged", SPUIModule.ON_VALUE_CHANGED);
 
             Control.SelectionChanged += (sender, args) =>
             {

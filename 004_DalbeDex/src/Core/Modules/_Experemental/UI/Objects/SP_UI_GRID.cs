@@ -35,6 +35,8 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
 
             _rows = RegisterProperty("Rows", (string)null);
             _rows.ValueChanged += (sender, args) => { Control.SetRows(Rows.Value); };
+
+            SetStyle(DefaultStyle);
         }
 
         public SP_UI_GRID(SP_Factory factory) : this(factory, null)

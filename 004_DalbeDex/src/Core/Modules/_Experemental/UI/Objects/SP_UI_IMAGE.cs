@@ -23,6 +23,8 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
 
             _urisNumber = RegisterProperty("UrisNumber", 0);
             _urisNumber.ValueChanged += (sender, args) => { UpdateUri(); };
+
+            SetStyle(DefaultStyle);
         }
 
         public SP_UI_IMAGE(SP_Factory factory) : this(factory, null)

@@ -41,7 +41,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
                 _onValueChnaged.Raise(null,Control.Value);
             };
 
-            _onValueChnaged = RegisterEventProperty("OnValueChnaged", SPUIModule.ON_VALUE_CHANGED);
+            _onValueChnaged = RegisterEventProperty("OnValueChanged", SPUIModule.ON_VALUE_CHANGED);
 
             // Edits in the control flow back into Value, so listeners also hear about them.
             Control.ValueChanged +=

@@ -14,6 +14,17 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Types
 		{
 		}
 
+		/// <summary>
+		/// The object builds its control and reads and subscribes it in its constructor, so the
+		/// whole creation runs on the UI thread, whichever thread the script runs on.
+		/// </summary>
+		protected override SP_Object CreateInternal(SP_PropertyList properties)
+		{
+			SP_Object obj = null;
+			SPUIHelper.Invoke(() => obj = base.CreateInternal(properties));
+			return obj;
+		}
+
 		public TUIObj Attach<TUIControl>(TUIControl control) where TUIControl : ISPUIControl
 		{
 			// Reflection needs TUIObj to have a public constructor taking (SP_Factory, control); a

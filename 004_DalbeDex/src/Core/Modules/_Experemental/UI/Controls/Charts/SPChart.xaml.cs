@@ -269,7 +269,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                                     }
                                 });
                         }
-                        else if (res == SPTagWindow.TagResult.Delete)
+                        else if (res == SPTagWindow.TagResult.Remove)
                         {
                             _screen.RemoveTag(tag);
                             if (OnTagRemove != null)
