@@ -354,6 +354,16 @@ namespace DalbeDex.Core.Modules._Experemental.FS
                 throw SPErrModule.WrongProps("SPFSJsonArgs");
             obj.WriteLine(args);
         }
+
+        [PlatformFunction(327, Lua = "SP_FS_Text_Seek", Type = PlatformFunctionType.ObjProp)]
+        public void TextSeek(SP_FS_TEXT_FILE obj, SPFSSeekArgs args)
+        {
+            if (obj == null)
+                throw SPErrModule.WrongHndl();
+            if (args == null)
+                throw SPErrModule.WrongProps("SPFSSeekArgs");
+            obj.Seek(args);
+        }
         #endregion
 
         #region API_FUNCTIONS
@@ -374,7 +384,9 @@ namespace DalbeDex.Core.Modules._Experemental.FS
                 throw SPErrModule.WrongHndl();
             try
             {
-                path = PathCombine(Factory.Platform.Context.Folder.GetPath(), path);
+                // Paths such as FIRMWARES start at the device folder, so their leading separator
+                // must not make them rooted.
+                path = PathCombine(Factory.Platform.Context.Folder.GetPath(), path.TrimStart('/', '\\'));
                 return System.IO.Path.GetFullPath(new Uri(path).LocalPath)
                        .TrimEnd(System.IO.Path.DirectorySeparatorChar,
                                 System.IO.Path.AltDirectorySeparatorChar);

@@ -159,6 +159,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                     Factory.Platform.LogError(ex.Message ?? "");
                     if (result == -1)
                         Factory.Platform.LogError(ex);
+                    _onPull.Raise(callback, result);
                 }
             });
         }
@@ -217,6 +218,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                     Factory.Platform.LogError(ex.Message ?? "");
                     if (result == -1)
                         Factory.Platform.LogError(ex);
+                    _onPush.Raise(callback, result);
                 }
             });
         }

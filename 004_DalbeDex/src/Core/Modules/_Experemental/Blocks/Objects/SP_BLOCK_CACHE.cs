@@ -1,6 +1,7 @@
 using System;
 using NLua;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+using DalbeDex.Core.Modules._Experemental.Errors;
 using DalbeDex.Utils;
 
 namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
@@ -20,13 +21,14 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 			_block = RegisterProperty(nameof(Block), (SP_Block)null);
 			_implPull = RegisterProperty(nameof(ImplPull), (LuaFunction)null);
 			_implPush = RegisterProperty(nameof(ImplPush), (LuaFunction)null);
+			_block.ValueChanged += (sender, args) => OnBlockChanged(args);
 		}
 
 		#region Base
 		protected override void PushInternal(SPSegment segment, Action<Exception> callback)
 		{
-			// In virtual mode, push runs only when ImplPush is set. The script call is queued, and
-			// the callback fires without waiting for it.
+			// In virtual mode, push calls the script only when ImplPush is set. The script call is
+			// queued, and the callback fires without waiting for it.
 			if (IsVirtual)
 			{
 				if (ImplPush.Value != null)
@@ -36,8 +38,8 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 					{
 						return new object[] { segment.Offset, segment.Size, data.ToTable(Factory.Platform) };
 					});
-					callback(null);
 				}
+				callback(null);
 			}
 			else
 			{
@@ -67,9 +69,10 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 						return new object[] { segment.Offset, segment.Size };
 					});
 
-					// A null task means nothing was queued, and the callback is then not invoked.
+					// A null task means nothing was queued: the script is not running.
 					if (task == null)
 					{
+						callback(SPErrModule.WrongState("script is not running"));
 						return;
 					}
 
@@ -79,9 +82,8 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 					result.Wait();
 
 					WriteInternal(segment, (byte[])result.Result);
-
-					callback(null);
 				}
+				callback(null);
 			}
 			else
 			{

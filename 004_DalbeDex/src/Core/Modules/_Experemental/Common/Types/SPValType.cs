@@ -83,11 +83,12 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Types
             {
                 var value1 = new byte[ByteCount];
                 // Convert.ChangeType rounds to even for integer T, so 2.5 gives 2 and 3.5 gives 4.
-                if(numArray.GetValue(j) is double) 
+                // Whole numbers come from the script as long.
+                if(numArray.GetValue(j) is double || numArray.GetValue(j) is long) 
                     ToBytesInternal(value1, (T)Convert.ChangeType(numArray.GetValue(j), typeof(T)));
                 else if(numArray.GetValue(j) is T)
                     ToBytesInternal(value1, (T)numArray.GetValue(j));
-                // Elements that are neither double nor T leave their slot zero-filled.
+                // Elements that are neither a number nor T leave their slot zero-filled.
                 Array.Copy(value1, 0, numArray1, j * ByteCount, ByteCount);
             }
             return numArray1;

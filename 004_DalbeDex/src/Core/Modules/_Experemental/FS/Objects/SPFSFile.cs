@@ -185,8 +185,12 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects
                 BeforeClose(_file);
                 try
                 {
-                    _file.Flush();
-                    _file.Close();
+                    // BeforeClose may have closed the stream itself to rewrite the file.
+                    if (_file.CanWrite)
+                    {
+                        _file.Flush();
+                        _file.Close();
+                    }
                     _file = null;
                 }
                 catch (Exception e)

@@ -69,24 +69,25 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
             }
 
             /// <summary>
-            /// Fills the whole cache buffer starting at the segment offset; callback receives null,
-            /// so read errors surface as exceptions rather than through the callback.
+            /// Fills the segment of the cache buffer from the same offset of the file; callback
+            /// receives null, so read errors surface as exceptions rather than through the callback.
             /// </summary>
             protected override void PullInternal(SPSegment segment, Action<Exception> callback) {
                 _file.Stream.Seek(segment.Offset, System.IO.SeekOrigin.Begin);
                 // The byte count returned by Read is ignored, so past end of file the tail of
-                // Buffer keeps its previous contents.
-                _file.Stream.Read(Buffer, 0, Buffer.Length);
+                // the segment keeps its previous contents.
+                _file.Stream.Read(Buffer, segment.Offset, segment.Size);
 
                 callback(null);
             }
 
             /// <summary>
-            /// Writes the full buffer at the segment offset, which can extend the file.
+            /// Writes the segment of the buffer at the same offset of the file, which can extend
+            /// the file.
             /// </summary>
             protected override void PushInternal(SPSegment segment, Action<Exception> callback) {
                 _file.Stream.Seek(segment.Offset, System.IO.SeekOrigin.Begin);
-                _file.Stream.Write(Buffer, 0, Buffer.Length);
+                _file.Stream.Write(Buffer, segment.Offset, segment.Size);
 
                 // Flushing on every push makes the data reach the file before the callback reports
                 // completion.

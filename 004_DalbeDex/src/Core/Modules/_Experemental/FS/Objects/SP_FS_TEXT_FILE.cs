@@ -42,6 +42,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
         }
 
         public override void Dispose() {
+            CloseFile();
             if(_streamReader != null) {
                 _streamReader.Dispose();
                 _streamReader = null;
@@ -67,6 +68,16 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
             // Data buffered in an existing reader is not discarded, so reads after a seek can
             // return stale text.
             Stream.Seek(offset * _textEncoding.GetMaxByteCount(1), origin);
+        }
+
+        /// <summary>
+        /// The writer's text goes to the file before it closes. Reader and writer are dropped
+        /// without closing the stream, so a reopened file gets new ones over its new stream.
+        /// </summary>
+        protected override void BeforeClose(FileStream file) {
+            if(_streamWriter != null) _streamWriter.Flush();
+            _streamWriter = null;
+            _streamReader = null;
         }
 
         public string ReadLine() => GetReader().ReadLine();

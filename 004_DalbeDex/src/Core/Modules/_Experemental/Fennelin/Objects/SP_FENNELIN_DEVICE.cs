@@ -17,6 +17,8 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
         #region Private Fields
 
         private const int DEFAULT_ADDRESS_TYPE = 0x0101;
+        // A packet carries its length in one byte, so a segment must stay under 256 bytes.
+        private const int DEFAULT_PACKET_SIZE = 128;
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly SP_ObjectProperty<SPConn> _connection;
         private readonly SP_ObjectProperty<int> _packetSize;
@@ -30,7 +32,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             _connection = RegisterProperty<SPConn>("Connection", null);
             _validator = RegisterProperty<SPFennelinDeviceValidator>("Validator", null);
             _addressType = RegisterProperty<int>("AddressType", DEFAULT_ADDRESS_TYPE);
-            _packetSize = RegisterProperty<int>("PacketSize", 0);
+            _packetSize = RegisterProperty<int>("PacketSize", DEFAULT_PACKET_SIZE);
         }
 
         protected override void ConnectInternal(SP_PropertyList info)

@@ -8,7 +8,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
     using DalbeDex.Core.Modules._Experemental.Fennelin.Args;
     using DalbeDex.Core.Services;
     using DalbeDex.Core.Utils;
-    using DalbeDex.Services.DataManager;
+    using static DalbeDex.Services.DataManager;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -41,7 +41,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             switch(device.AddressType.Value) {
                 case 0x0101: size = 1; break;
                 case 0x0102: size = 2; break;
-                case 0x0103: size = 3; break;
+                case 0x0103: size = 4; break;
             }
 
             var packet = SPFennelinPacket.Read(_number.Value, StartAddress.Value + segment.Offset / size, (byte)segment.Size);
@@ -77,7 +77,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             switch(device.AddressType.Value) {
                 case 0x0101: size = 1; break;
                 case 0x0102: size = 2; break;
-                case 0x0103: size = 3; break;
+                case 0x0103: size = 4; break;
             }
 
             var data = ReadInternal(segment);
