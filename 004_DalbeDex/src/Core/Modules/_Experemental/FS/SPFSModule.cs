@@ -11,7 +11,6 @@ using DalbeDex.Core.Modules._Experemental.FS.Objects;
 using DalbeDex.Core.Platforms.Attributes;
 using DalbeDex.Core.Platforms.Wrappers;
 using DalbeDex.Core.Utils;
-using DalbeDex.Core.Utils.Extensions;
 using DalbeDex.Core.Wrappers;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;

@@ -13,7 +13,6 @@ using DalbeDex.Core.Modules._Experemental.UI.Styles;
 using DalbeDex.Core.Modules._Experemental.UI.Types;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;
-using DalbeDex.Core.Platforms.Modules;
 using DalbeDex.Core.Platforms.Attributes;
 using DalbeDex.Core.Modules._Experemental.Events;
 using DalbeDex.Core.Modules._Experemental.FS.Objects;

@@ -1,17 +1,14 @@
 using Microsoft.Win32;
 using NLog;
 using NLua;
-using DalbeDex.App.Controls.Messages;
 using DalbeDex.Core.Modules._Experemental.Args;
 using DalbeDex.Core.Modules._Experemental.Common;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
 using DalbeDex.Core.Modules._Experemental.Common.Objects;
 using DalbeDex.Core.Modules._Experemental.Errors;
 using DalbeDex.Core.Modules._Experemental.FS.Args;
-using DalbeDex.Core.Modules._Experemental.FS.RW;
 using DalbeDex.Core.Platforms.Wrappers;
 using DalbeDex.Core.Utils;
-using DalbeDex.Core.Utils.Extensions;
 using DalbeDex.Core.Wrappers;
 using System;
 using System.IO;

@@ -4,7 +4,6 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
     using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
     using DalbeDex.Core.Modules._Experemental.Connections.Objects;
     using DalbeDex.Core.Modules._Experemental.Errors;
-    using DalbeDex.Core.Services.Json.Connections;
     using DalbeDex.Core.Utils;
     using DalbeDex.Threading;
     using System;

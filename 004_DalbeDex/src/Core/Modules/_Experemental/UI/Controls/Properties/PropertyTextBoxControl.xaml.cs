@@ -4,7 +4,6 @@ using DalbeDex.Core.Modules._Experemental.Common.Utils;
 using DalbeDex.Core.Modules._Experemental.UI.Controls.Buttons;
 using DalbeDex.Core.Modules._Experemental.UI.Interfaces;
 using DalbeDex.Core.Utils;
-using DalbeDex.Resources.Utils;
 using DalbeDex.Utils;
 using System;
 using System.Windows;
