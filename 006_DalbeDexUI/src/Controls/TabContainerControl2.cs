@@ -7,6 +7,10 @@ namespace DalbeDex.UI.Controls {
             // Each child becomes its own tab item directly; no header is set here.
             Items.Add(child);
         }
+
+        public void RemoveChild(FrameworkElement child) {
+            Items.Remove(child);
+        }
     }
 
 }

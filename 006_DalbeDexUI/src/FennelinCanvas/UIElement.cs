@@ -240,9 +240,10 @@ namespace DalbeDex.UI.FennelinCanvas
 		}
 		public void Remove()
 		{
-			for (var i = 0; i < _children.Count; i++)
+			// Each child leaves _children as it is removed, so the loop walks a copy.
+			foreach (var child in _children.ToArray())
 			{
-				_children[i].Remove();
+				child.Remove();
 			}
 			Module.Canvas.Dispatcher.Invoke(() =>
 			{
@@ -257,7 +258,7 @@ namespace DalbeDex.UI.FennelinCanvas
 		}
 		public void Clear()
 		{
-			foreach (var item in _children)
+			foreach (var item in _children.ToArray())
 			{
 				item.Remove();
 			}

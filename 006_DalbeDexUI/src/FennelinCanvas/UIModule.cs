@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows;
 using NLua;
 using DalbeDex.App;
-using DalbeDex.App.Models.Dialogs;
 using DalbeDex.Core.Events;
 using DalbeDex.Core.Luas;
 using DalbeDex.Luas;
@@ -131,9 +130,8 @@ namespace DalbeDex.UI.FennelinCanvas
 			string title = ((args.Length != 0) ? (args[0] as string) : string.Empty);
 			string message = ((args.Length > 1) ? (args[1] as string) : string.Empty);
 			string background = ((args.Length > 2) ? (args[2] as string) : null);
-			// Duration is read only when the boxed value is an int; a Lua number that arrives as a
-			// double yields null here.
-			int? duration = ((args.Length > 3) ? (args[3] as int?) : null);
+			// A Lua number arrives as a double or a long.
+			int? duration = ((args.Length > 3) ? Core.Utils.LuaHelper.GetInt32(args[3]) : null);
 			LuaFunction onClick = ((args.Length > 4) ? (args[4] as LuaFunction) : null);
 			// The wrapper is always non-null right after construction, so the body always runs.
 			LuaTableWrapper luaTableWrapper = new LuaTableWrapper();
@@ -788,9 +786,8 @@ namespace DalbeDex.UI.FennelinCanvas
 		[PlatformFunction(1211)]
 		public int ElementRemove(int handle)
 		{
-			// Only the root grid is protected here; the second grid handle is not checked and
-			// reaches Remove like any other element.
-			if (handle == _rootGridHandle)
+			// Both root grids are protected: they have no parent to be removed from.
+			if (handle == _rootGridHandle || handle == _secondGridHandle)
 			{
 				Platform.LogError("Can't remove root grid.");
 				return 0;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using HelixToolkit.Wpf;
 
 using DalbeDex.Core.Luas;
 using DalbeDex.Platforms;

@@ -1,7 +1,6 @@
 namespace DalbeDex.UI.Controls.Charts {
     using DalbeDex.Core.Luas;
-    using DalbeDex.Core.Tables;
-    using DalbeDex.Utils;
+        using DalbeDex.Utils;
     using System;
     using System.Collections.Generic;
     using System.Windows;

@@ -92,7 +92,7 @@ namespace DalbeDex.UI.Controls.Charts
                         boxRect.Y = 10;
                     }
 
-                    if (boxRect.Right > line.Y)
+                    if (boxRect.Right > screen.ScreenCoords.Width)
                     {
                         // Moves the box to the left of the crosshair: 30 = the 10 px gap plus 20
                         // px padding.

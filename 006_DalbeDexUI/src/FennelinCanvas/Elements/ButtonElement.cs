@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using NLua;
-using DalbeDex.Copiers.HandlerEntities;
 using DalbeDex.Core.Luas;
 using DalbeDex.UI.Controls;
 using DalbeDex.Utils;
@@ -16,6 +15,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class ButtonElement : UIElement<ButtonEx>
     {
+        private LuaFunction _click;
+
         private LuaTableWrapper _textPath;
         private LuaTableWrapper _tooltipPath;
 
@@ -165,12 +166,17 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             LuaFunction click = settings.GetFunc("click");
             if (click != null)
             {
-                Element.Click += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_click == null)
                 {
-                    // The script function is queued on the platform with this element's handle,
-                    // not called directly on the UI thread.
-                    Module.Platform.AddFunction(click, Handle);
-                };
+                    Element.Click += (s, e) =>
+                    {
+                        // The script function is queued on the platform with this element's handle,
+                        // not called directly on the UI thread.
+                        Module.Platform.AddFunction(_click, Handle);
+                    };
+                }
+                _click = click;
             }
         }
 

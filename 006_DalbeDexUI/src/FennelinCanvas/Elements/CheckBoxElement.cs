@@ -11,6 +11,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class CheckBoxElement : UIElement<CheckBox>
     {
+        private NLua.LuaFunction _valueChanged;
+
         public CheckBoxElement(UIElement parent, UIModule module, CheckBox element, LuaTableWrapper settings) :
             base(parent, module, element, settings)
         {
@@ -61,15 +63,20 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             if (valueChanged != null)
             {
                 // Checked and Unchecked both report the new value; setting "value" above also
-                // raises them when any handlers are already attached.
-                Element.Unchecked += (s, e) =>
+                // raises them when the handlers are already attached. One handler is kept; a later
+                // update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    Module.Platform.AddFunction(valueChanged, Handle, GetValue());
-                };
-                Element.Checked += (s, e) =>
-                {
-                    Module.Platform.AddFunction(valueChanged, Handle, GetValue());
-                };
+                    Element.Unchecked += (s, e) =>
+                    {
+                        Module.Platform.AddFunction(_valueChanged, Handle, GetValue());
+                    };
+                    Element.Checked += (s, e) =>
+                    {
+                        Module.Platform.AddFunction(_valueChanged, Handle, GetValue());
+                    };
+                }
+                _valueChanged = valueChanged;
             }
         }
 

@@ -16,6 +16,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class ComboBoxElement : UIElement<ComboBox>
     {
+        private LuaFunction _valueChanged;
+
         public ComboBoxElement(UIElement parent, UIModule module, ComboBox element, LuaTableWrapper settings)
             : base(parent, module, element, settings)
         {
@@ -97,10 +99,15 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             {
                 // Fires on every selection change, including ones caused by script, and passes
                 // null when nothing is selected.
-                Element.SelectionChanged += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    Module.Platform.AddFunction(valueChanged, Handle, (Element.SelectedItem as Item)?.Value);
-                };
+                    Element.SelectionChanged += (s, e) =>
+                    {
+                        Module.Platform.AddFunction(_valueChanged, Handle, (Element.SelectedItem as Item)?.Value);
+                    };
+                }
+                _valueChanged = valueChanged;
             }
         }
 

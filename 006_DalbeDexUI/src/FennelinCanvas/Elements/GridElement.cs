@@ -1,5 +1,4 @@
 using System.Windows;
-using DalbeDex.Copiers.HandlerEntities;
 using DalbeDex.Core.Luas;
 using DalbeDex.Core.Modules._Experemental.UI.Controls.Grids;
 using DalbeDex.UI.Controls;
@@ -37,9 +36,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             }
 
             SettingsExtractor.PaddingFromLua(Element.Border, settings);
-            // The border's padding is passed on here, so the padding has to be read before the
-            // margin.
-            SettingsExtractor.MarginFromLua(Element.Border, settings, Element.Border.Padding);
+            // Margin keys that are absent keep the border's current margin.
+            SettingsExtractor.MarginFromLua(Element.Border, settings, Element.Border.Margin);
 
             SettingsExtractor.FromLua(Element.Border, DalbeDex.Utils.LuaWrapperHelper.GetTable(settings, "border"));
 
@@ -100,8 +98,7 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
         protected override void UpdateInternal(UIElement parent, LuaTableWrapper settings)
         {
             base.UpdateInternal(parent, settings);
-            // Layout settings are applied both to the control and to its content panel.
-            SettingsExtractor.FromLua(Element, settings);
+            // Rows and columns go to the content panel.
             SettingsExtractor.FromLua(Element.Content, settings);
 
             var backgroundColor = settings.GetBrush("backgroundColor");

@@ -36,10 +36,9 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 Element.Border.CornerRadius = new CornerRadius(cornerRadius.Value);
             }
 
-            // Padding has to be applied before the margin, because the margin call reads the
-            // border's padding that was just set.
+            // Margin keys that are absent keep the border's current margin.
             SettingsExtractor.PaddingFromLua(Element.Border, settings);
-            SettingsExtractor.MarginFromLua(Element.Border, settings, Element.Border.Padding);
+            SettingsExtractor.MarginFromLua(Element.Border, settings, Element.Border.Margin);
 
             // The "border" sub-table may be absent, in which case null is passed.
             SettingsExtractor.FromLua(Element.Border, LuaWrapperHelper.GetTable(settings, FennelinLua.Border));

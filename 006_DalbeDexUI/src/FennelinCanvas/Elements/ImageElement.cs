@@ -14,6 +14,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class ImageElement : UIElement<ImageControl>
     {
+        private LuaFunction _click;
+
         public ImageElement(UIElement parent, UIModule module, ImageControl element, LuaTableWrapper settings) :
             base(parent, module, element, settings)
         { }
@@ -80,9 +82,13 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             var click = LuaWrapperHelper.GetFunc(settings, FennelinLua.Click);
             if (click != null)
             {
-                // The callback receives only the handle. Every update with "click" adds another
-                // MouseUp handler.
-                Element.MouseUp += (s, e) => { Module.Platform.AddFunction(click, Handle); };
+                // The callback receives only the handle. One handler is kept; a later update only
+                // swaps the function it queues.
+                if (_click == null)
+                {
+                    Element.MouseUp += (s, e) => { Module.Platform.AddFunction(_click, Handle); };
+                }
+                _click = click;
             }
         }
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using NLog;
-using DalbeDex.Copiers.HandlerEntities;
 using DalbeDex.Core.Luas;
 using DalbeDex.UI.Controls;
 using DalbeDex.Utils;

@@ -13,6 +13,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class PropertyCheckBoxElement : UIElement<PropertyCheckBoxControl>
     {
+        private LuaFunction _valueChanged;
+
         /// <summary>
         /// While this is true, ValueChangedEx raised by a value set from script is not forwarded to
         /// the callback.
@@ -73,13 +75,18 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             var valueChanged = LuaWrapperHelper.GetFunc(settings, FennelinLua.ValueChanged);
             if (valueChanged != null)
             {
-                Element.ValueChangedEx += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    if (!_cancelEvent)
+                    Element.ValueChangedEx += (s, e) =>
                     {
-                        Module.Platform.AddFunction(valueChanged, Handle, Element.Value);
-                    }
-                };
+                        if (!_cancelEvent)
+                        {
+                            Module.Platform.AddFunction(_valueChanged, Handle, Element.Value);
+                        }
+                    };
+                }
+                _valueChanged = valueChanged;
             }
 
             var cancelEvent = LuaWrapperHelper.GetBool(settings, FennelinLua.CancelEvent);

@@ -16,6 +16,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class PropertyComboBoxElement : UIElement<PropertyComboBoxControl>
     {
+        private LuaFunction _valueChanged;
+
         public PropertyComboBoxElement(UIElement parent, UIModule module, PropertyComboBoxControl element, LuaTableWrapper settings)
             : base(parent, module, element, settings)
         {
@@ -99,15 +101,18 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             var valueChanged = LuaWrapperHelper.GetFunc(settings, "valueChanged");
             if (valueChanged != null)
             {
-                // Each update that carries "valueChanged" adds another handler, so repeated
-                // updates call the script once per added handler.
-                Element.ValueChangedEx += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    if (!_cancelEvent)
+                    Element.ValueChangedEx += (s, e) =>
                     {
-                        Module.Platform.AddFunction(valueChanged, Handle, Element.Value);
-                    }
-                };
+                        if (!_cancelEvent)
+                        {
+                            Module.Platform.AddFunction(_valueChanged, Handle, Element.Value);
+                        }
+                    };
+                }
+                _valueChanged = valueChanged;
             }
 
             // "cancelEvent" suppresses the callback only while the value below is set from script,

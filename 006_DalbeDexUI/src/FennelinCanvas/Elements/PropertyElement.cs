@@ -13,6 +13,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class PropertyElement : UIElement<PropertyControl>
     {
+        private LuaFunction _valueChanged;
+
         public PropertyElement(UIElement parent, UIModule module, PropertyControl element, LuaTableWrapper settings)
              : base(parent, module, element, settings)
         {
@@ -65,15 +67,18 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             var valueChanged = LuaWrapperHelper.GetFunc(settings, "valueChanged");
             if (valueChanged != null)
             {
-                // Each update that carries "valueChanged" adds another handler, so repeated
-                // updates call the script once per added handler.
-                Element.ValueChangedEx += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    if (!_cancelEvent)
+                    Element.ValueChangedEx += (s, e) =>
                     {
-                        Module.Platform.AddFunction(valueChanged, Handle, Element.Value);
-                    }
-                };
+                        if (!_cancelEvent)
+                        {
+                            Module.Platform.AddFunction(_valueChanged, Handle, Element.Value);
+                        }
+                    };
+                }
+                _valueChanged = valueChanged;
             }
 
             // "cancelEvent" silences the callback only while the value from this update is being

@@ -12,6 +12,8 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class SliderElement : UIElement<Slider>
     {
+        private LuaFunction _valueChanged;
+
         public SliderElement(UIElement parent, UIModule module, Slider element, LuaTableWrapper settings)
             : base(parent, module, element, settings)
         {
@@ -51,12 +53,16 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             var valueChanged = LuaWrapperHelper.GetFunc(settings, "valueChanged");
             if (valueChanged != null)
             {
-                // Each update that carries "valueChanged" adds another handler; the callback gets
-                // the slider's current value.
-                Element.ValueChanged += (s, e) =>
+                // The callback gets the slider's current value. One handler is kept; a later update
+                // only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    Module.Platform.AddFunction(valueChanged, Handle, Element.Value);
-                };
+                    Element.ValueChanged += (s, e) =>
+                    {
+                        Module.Platform.AddFunction(_valueChanged, Handle, Element.Value);
+                    };
+                }
+                _valueChanged = valueChanged;
             }
 
             var value = LuaWrapperHelper.GetDouble(settings, "value");

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DalbeDex.Copiers.HandlerEntities;
 using DalbeDex.Core.Luas;
 using DalbeDex.UI.Controls;
 using DalbeDex.Utils;
@@ -31,9 +30,9 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 Element.Container.Background = new SolidColorBrush(color);
             }
 
-            // The current border padding is passed as the value used when the key is absent.
+            // Keys that are absent keep the border's current padding and margin.
             Element.Border.Padding = GetThickness("padding", Element.Border.Padding, settings);
-            Element.Border.Margin = GetThickness("margin", Element.Border.Padding, settings);
+            Element.Border.Margin = GetThickness("margin", Element.Border.Margin, settings);
 
             int? orientation = settings.GetInt32("orientation");
             if (orientation.HasValue)

@@ -21,9 +21,9 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             base.UpdateInternal(parent, settings);
 
             // header
-            Element.DefaultPage = new TabContainerPageSettings(null, LuaWrapperHelper.GetTable(settings, "defaultPage"));
-            Element.ActivePage = new TabContainerPageSettings(null, LuaWrapperHelper.GetTable(settings, "activePage"));
-            Element.DisabledPage = new TabContainerPageSettings(null, LuaWrapperHelper.GetTable(settings, "disabledPage"));
+            Element.DefaultPage.Update(LuaWrapperHelper.GetTable(settings, "defaultPage"));
+            Element.ActivePage.Update(LuaWrapperHelper.GetTable(settings, "activePage"));
+            Element.DisabledPage.Update(LuaWrapperHelper.GetTable(settings, "disabledPage"));
 
             var headerPlacement = LuaWrapperHelper.GetInt32(settings, "headerPlacement");
             if (headerPlacement != null)

@@ -67,6 +67,15 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             // other parent leads to a null dereference below.
             var parentControl = parent.Element as TabContainerControl;
 
+            // Size, margin and alignment go to the header through the page settings; the other
+            // common keys apply to the page itself.
+            var common = new LuaTableWrapper();
+            foreach (var key in new[] { "visibility", "opacity", "row", "column", "rowSpan", "columnSpan", "minWidth", "maxWidth", "minHeight", "maxHeight" })
+            {
+                common[key] = settings[key];
+            }
+            base.UpdateInternal(parent, common);
+
             var text = settings["text"];
 
             if (Element.DefaultPage == null)

@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using DalbeDex.Copiers.HandlerEntities;
 using DalbeDex.Core.Luas;
 using DalbeDex.UI.Controls;
 using DalbeDex.Utils;
@@ -11,6 +10,9 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
     /// </summary>
     public class TextBoxElement : UIElement<ValueTextBox>
     {
+        private NLua.LuaFunction _valueChanged;
+        private NLua.LuaFunction _textChanged;
+
         public TextBoxElement(UIElement parent, UIModule module, ValueTextBox element, LuaTableWrapper settings)
             : base(parent, module, element, settings)
         {
@@ -80,22 +82,30 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             NLua.LuaFunction valueChanged = settings.GetFunc("valueChanged");
             if (valueChanged != null)
             {
-                // Handlers pile up over repeated updates, the same as with the button's click.
-                Element.ValueChangedEx += (s, e) =>
+                // One handler is kept; a later update only swaps the function it queues.
+                if (_valueChanged == null)
                 {
-                    // The script receives the handle and the value as it stands when the event
-                    // fires.
-                    Module.Platform.AddFunction(valueChanged, new object[] { Handle, Element.Value });
-                };
+                    Element.ValueChangedEx += (s, e) =>
+                    {
+                        // The script receives the handle and the value as it stands when the event
+                        // fires.
+                        Module.Platform.AddFunction(_valueChanged, new object[] { Handle, Element.Value });
+                    };
+                }
+                _valueChanged = valueChanged;
             }
 
             NLua.LuaFunction textChanged = settings.GetFunc("textChanged");
             if (textChanged != null)
             {
-                Element.TextChangedEx += (s, e) =>
+                if (_textChanged == null)
                 {
-                    Module.Platform.AddFunction(textChanged, new object[] { Handle, Element.TextValue });
-                };
+                    Element.TextChangedEx += (s, e) =>
+                    {
+                        Module.Platform.AddFunction(_textChanged, new object[] { Handle, Element.TextValue });
+                    };
+                }
+                _textChanged = textChanged;
             }
             
             // An absent or false "multiline" resets the box to a single centred line on every

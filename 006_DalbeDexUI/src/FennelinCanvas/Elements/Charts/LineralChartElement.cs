@@ -1,21 +1,21 @@
 using System.Windows.Media;
 using DalbeDex.UI.Controls.Charts;
-using DalbeDex.Core.Utils;
-using NLua;
+using DalbeDex.Core.Luas;
+using DalbeDex.Utils;
 
 namespace DalbeDex.UI.FennelinCanvas.Elements.Charts {
 
     public class LineralChartElement : UIElement<LineralChartControl> {
         
-        public LineralChartElement(UIModule module, LineralChartControl element, int handle, LuaTable settings) : base(module, element, handle, settings) {
+        public LineralChartElement(UIElement parent, UIModule module, LineralChartControl element, LuaTableWrapper settings) : base(parent, module, element, settings) {
             
         }
 
-        protected override void UpdateInternal(LuaTable settings) {
-            base.UpdateInternal(settings);
+        protected override void UpdateInternal(UIElement parent, LuaTableWrapper settings) {
+            base.UpdateInternal(parent, settings);
 
             
-            string backColor = LuaHelper.GetString(settings, "backgroundColor");
+            string backColor = LuaWrapperHelper.GetString(settings, "backgroundColor");
 
             // When the setting is absent the current background is kept, so an update that omits
             // it leaves the earlier colour in place.
