@@ -1,0 +1,6 @@
+namespace DalbeDex.Core.Events
+{
+	public delegate void ChangedEventHandler<T>(object sender, ChangedEventArgs<T> e);
+
+	public delegate void MesasgeEventHandler(object sender, MesasgeEventArgs e);
+}
