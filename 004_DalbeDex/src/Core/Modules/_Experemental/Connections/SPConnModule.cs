@@ -63,7 +63,7 @@ namespace DalbeDex.Core.Modules._Experemental.Connections
                 throw SPErrModule.WrongProps("callback");
             obj.Search(infos => Platform.AddFunctionConvert(callback, null, () => new object[]
             {
-                infos == null ? null : WrapperConverter.ToLua(Platform, infos)
+                WrapperConverter.ToLua(Platform, infos)
             }));
         }
     }

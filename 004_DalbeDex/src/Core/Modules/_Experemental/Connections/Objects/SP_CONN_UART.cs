@@ -61,8 +61,7 @@ namespace DalbeDex.Core.Modules._Experemental.Connections.Objects
         /// </summary>
         protected override void ConnectInternal(SP_PropertyList info)
         {
-            if (info != null)
-                Update(info);
+            Update(info);
             if (string.IsNullOrEmpty(_port.Value))
                 throw SPErrModule.WrongProps("Port");
 
