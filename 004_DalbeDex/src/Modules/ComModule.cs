@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Threading;
+using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;
 using DalbeDex.Utils;

@@ -1,4 +1,5 @@
 using NLua;
+using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;
 using DalbeDex.Utils;

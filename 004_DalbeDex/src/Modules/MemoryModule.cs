@@ -1,5 +1,6 @@
 using System;
 using DalbeDex.Luas;
+using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;
 using DalbeDex.UI;

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLua;
 using DalbeDex.Core;
+using DalbeDex.Core.Luas;
 using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;

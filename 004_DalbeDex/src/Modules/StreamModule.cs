@@ -1,5 +1,6 @@
 using System.Text;
 using NLua;
+using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 using DalbeDex.Reflection.Attributes;
 using DalbeDex.Utils;

@@ -1,4 +1,5 @@
 using System;
+using NLua;
 using DalbeDex.Luas;
 
 namespace DalbeDex.Platforms
@@ -26,6 +27,13 @@ namespace DalbeDex.Platforms
         public LuaHandleList Handles
         {
             get { return _handles; }
+        }
+
+        /// <summary>
+        /// Runs after the module's members are registered in the Lua state.
+        /// </summary>
+        public virtual void Register(Lua lua)
+        {
         }
 
         public virtual void Dispose()

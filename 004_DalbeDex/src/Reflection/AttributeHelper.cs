@@ -1,3 +1,4 @@
+using DalbeDex.Core.Utils;
 using DalbeDex.Utils;
 using System;
 using System.Collections.Generic;
@@ -76,6 +77,14 @@ namespace DalbeDex.Reflection
         /// Public members are always included; the flags passed in are added to Public and
         /// FlattenHierarchy. Only members that carry T are returned.
         /// </summary>
+        /// <summary>
+        /// The underlying type of a Nullable type, else null.
+        /// </summary>
+        public static Type GetNullableType(this Type type)
+        {
+            return Nullable.GetUnderlyingType(type);
+        }
+
         public static MemberInfo[] GetMembersByAttr<T>(this Type type, BindingFlags flags) where T : Attribute
         {
             return type.GetMembers(BindingFlags.Public | BindingFlags.FlattenHierarchy | flags).Where(m => m.GetAttribute<T>() != null).ToArray();

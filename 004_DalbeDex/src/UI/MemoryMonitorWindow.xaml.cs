@@ -165,15 +165,15 @@ namespace DalbeDex.UI
             {
                 blocks = new List<MemoryBlock>
                 {
-                    new MemoryBlock(35)
+                    new MemoryBlock(35, null, null)
                     {
                         Handle = 0x01
                     },
-                    new MemoryBlock(36)
+                    new MemoryBlock(36, null, null)
                     {
                         Handle = 0x02
                     },
-                    new MemoryBlock(135)
+                    new MemoryBlock(135, null, null)
                     {
                         Handle = 0x03
                     }
@@ -279,7 +279,7 @@ namespace DalbeDex.UI
                                 Text = data[i].ToString("X2"),
                                 FontSize = 16,
                                 FontWeight = FontWeights.Bold,
-                                Foreground = GetStateColor(block.GetState(_texts.Count))
+                                Foreground = GetStateColor(block.GetState(_texts.Count, 1))
                             };
                             _texts.Add(text);
                             sp.Children.Add(text);
@@ -350,7 +350,7 @@ namespace DalbeDex.UI
                 {
                     // Only the changed range is refreshed instead of rebuilding the grid.
                     _texts[i].Text = _model.Block.Data.Data[i].ToString("X2");
-                    _texts[i].Foreground = GetStateColor(_model.Block.Data.GetState(i));
+                    _texts[i].Foreground = GetStateColor(_model.Block.Data.GetState(i, 1));
                 }
             });
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DalbeDex.Core.Luas;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+using DalbeDex.Core.Utils;
 using DalbeDex.Utils;
 
 namespace DalbeDex.Core.Events

@@ -6,6 +6,10 @@ using DalbeDex.Platforms;
 using NLog;
 using NLua;
 using DalbeDex.Reflection;
+using DalbeDex.Core.Modules._Experemental.Args;
+using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+using DalbeDex.Core.Utils;
+using DalbeDex.Core.Wrappers;
 
 namespace DalbeDex.Core.Luas
 {
@@ -28,19 +32,48 @@ namespace DalbeDex.Core.Luas
 		private static List<string> _codes = new List<string>();
 
 		/// <summary>
-		/// Converts one Lua value to a .NET argument. Null passes through unchanged.
+		/// Converts one Lua value to a .NET argument. Null passes through unchanged. With a factory,
+		/// SP objects arrive as handles and SP property lists and args as tables.
 		/// </summary>
-		public static object FromLua(object obj, System.Type paramType)
+		public static object FromLua(object obj, System.Type paramType = null, SP_Factory factory = null)
 		{
 			if (obj == null)
 			{
 				return null;
 			}
 
-			if (obj is Array arr)
+			// A value that already has the parameter's type, such as a LuaTable, a LuaFunction or
+			// a string, is passed as is.
+			if (paramType != null && paramType != typeof(object) && paramType.IsInstanceOfType(obj))
+			{
+				return obj;
+			}
+
+			if (factory != null && paramType != null && typeof(SP_Object).IsAssignableFrom(paramType))
+			{
+				// A handle of an unknown object or of another class gives null.
+				var handle = LuaHelper.GetInt32(obj);
+				var spObject = handle.HasValue ? factory.Objects[handle.Value] : null;
+				obj = paramType.IsInstanceOfType(spObject) ? spObject : null;
+			}
+			else if (factory != null && paramType != null && factory.Converter(paramType) != null)
+			{
+				obj = factory.Converter(paramType).FromLua(obj);
+			}
+			else if (factory != null && typeof(SPArgs).IsAssignableFrom(paramType) && obj is LuaTable argsTable)
+			{
+				// Each property found in the table is converted like a parameter of its type.
+				var args = Activator.CreateInstance(paramType);
+				foreach (var property in paramType.GetProperties().Where(p => p.CanWrite && argsTable[p.Name] != null))
+				{
+					property.SetValue(args, FromLua(argsTable[property.Name], property.PropertyType, factory));
+				}
+				obj = args;
+			}
+			else if (obj is Array arr)
 			{
 				// Arrays are converted in place, so the caller's array is changed. Elements get no
-				// target type, so numbers inside an array stay double.
+				// target type, so numbers inside an array stay as Lua gave them.
 				for (int i = 0; i < arr.Length; i++)
 				{
 					arr.SetValue(FromLua(arr.GetValue(i), null), i);
@@ -51,10 +84,10 @@ namespace DalbeDex.Core.Luas
 				// A table becomes a copied snapshot, so later script edits to it are not seen.
 				obj = new LuaTableWrapper(luaTable);
 			}
-			else if (obj is Double && paramType != null)
+			else if ((obj is Double || obj is Int64) && paramType != null)
 			{
-				// Lua numbers arrive as double. ChangeType to an integer type rounds to even, so
-				// 2.5 becomes 2 and 3.5 becomes 4.
+				// Lua integers arrive as long, other numbers as double. ChangeType to an integer
+				// type rounds to even, so 2.5 becomes 2 and 3.5 becomes 4.
 				obj = Convert.ChangeType(obj, paramType.GetNullableType() ?? paramType);
 			}
 
@@ -89,16 +122,42 @@ namespace DalbeDex.Core.Luas
 		{
 			try
 			{
-				// Needs at least one args entry per parameter; the stubs always pass exactly that
-				// many.
+				// A missing or nil argument of an optional parameter takes its default, and a params
+				// parameter gets an array of its own element type.
 				var @params = method.GetParameters();
 				var parsedArgs = new object[@params.Length];
+				var factory = module.Platform?.Factory;
 				for (int i = 0; i < @params.Length; i++)
 				{
-					parsedArgs[i] = FromLua(args[i], @params[i].ParameterType);
+					var arg = i < args.Length ? args[i] : null;
+					if (arg == null && @params[i].IsOptional)
+					{
+						parsedArgs[i] = @params[i].DefaultValue;
+					}
+					else if (@params[i].IsDefined(typeof(ParamArrayAttribute), false))
+					{
+						var items = arg as object[] ?? new object[] { arg };
+						var elementType = @params[i].ParameterType.GetElementType();
+						var array = Array.CreateInstance(elementType, items.Length);
+						for (int j = 0; j < items.Length; j++)
+						{
+							array.SetValue(FromLua(items[j], elementType, factory), j);
+						}
+						parsedArgs[i] = array;
+					}
+					else
+					{
+						parsedArgs[i] = FromLua(arg, @params[i].ParameterType, factory);
+					}
 				}
 
 				var result = method.Invoke(module, parsedArgs);
+				// Data classes such as SPFSInfo and arrays of them become Lua tables.
+				var type = method.ReturnType;
+				if (!type.IsValueType && type != typeof(object) && type != typeof(string) && type != typeof(LuaTableWrapper) && !typeof(LuaBase).IsAssignableFrom(type))
+				{
+					return WrapperConverter.ToLua(module.Platform, result);
+				}
 				result = ToLua(result, module.Platform);
 				return result;
 			}
@@ -127,16 +186,13 @@ namespace DalbeDex.Core.Luas
 			System.Console.WriteLine(string.Join("\n\n", _codes));
 		}
 
-		public static void Register(NLua.Lua lua, Platforms.PlatformModule module, MethodInfo method, string name)
+		public static void Register(NLua.Lua lua, PlatformModule module, MethodInfo method, string name)
 		{
 			var wrapper = new LuaExportFunctionWrapper(module, method);
-			var finalFunction = wrapper.GetMethod();
-			// A null method means no stub matches, and the function is then not registered with
-			// Lua.
-			if (finalFunction != null)
-			{
-				lua.RegisterFunction(name, wrapper, finalFunction);
-			}
+			// A null method means no stub matches; the function is then registered through
+			// OBJECT_ANY, which takes any arguments.
+			var finalFunction = wrapper.GetMethod() ?? typeof(LuaExportFunctionWrapper).GetMethod(nameof(OBJECT_ANY), BindingFlags.NonPublic | BindingFlags.Instance);
+			lua.RegisterFunction(name, wrapper, finalFunction);
 		}
 
 		public LuaExportFunctionWrapper(PlatformModule module, MethodInfo method)
@@ -253,6 +309,21 @@ namespace DalbeDex.Core.Luas
 		/// Stubs take untyped parameters, so NLua passes raw Lua values and CallMethod does all
 		/// conversion. Renaming a stub unlinks every method with that signature.
 		/// </summary>
+		/// <summary>
+		/// Stub of every shape without its own: the script's arguments are spread over the
+		/// method's parameters, and a params parameter takes the rest.
+		/// </summary>
+		private object OBJECT_ANY(params object[] p1)
+		{
+			var @params = _method.GetParameters();
+			var args = new object[@params.Length];
+			for (int i = 0; i < @params.Length; i++)
+			{
+				args[i] = @params[i].IsDefined(typeof(ParamArrayAttribute), false) ? p1.Skip(i).ToArray() : i < p1.Length ? p1[i] : null;
+			}
+			return CallMethod(_module, _method, args);
+		}
+
 		private object OBJECT()
 		{
 			return CallMethod(_module, _method, new object[] { });

@@ -13,8 +13,8 @@ namespace DalbeDex.Core.Utils
         /// </summary>
         private static bool AreEqual<T>(T t1, T t2, AreEqualDelegate<T> areEqualNotNull = null)
         {
-            return t1 is null ? t2 is null
-                : t2 is null ? false
+            return ReferenceEquals(t1, null) ? ReferenceEquals(t2, null)
+                : ReferenceEquals(t2, null) ? false
                 : areEqualNotNull == null ? t1.Equals(t2)
                 : areEqualNotNull(t1, t2);
         }
