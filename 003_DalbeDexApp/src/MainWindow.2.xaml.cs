@@ -8,17 +8,8 @@ namespace DalbeDex.App
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class MainWindow : Window
+    public partial class MainWindow
     {
-        #region Create window
-        //-------------------------------------
-        public MainWindow()
-        {
-            InitializeComponent();
-        }
-        //-------------------------------------
-        #endregion
-
         #region Event handling
         //-------------------------------------
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -27,8 +18,6 @@ namespace DalbeDex.App
             // window keeps its XAML defaults.
             if (FennelinApplication.Current.Context.User.Settings.Main != null)
                 ((WindowSettings) FennelinApplication.Current.Context.User.Settings.Main).ToWindow(this);
-
-            DataContext = new MainWindowContext();
 
             FennelinApplication.Current.Context.Updater.Start();
         }
@@ -53,6 +42,9 @@ namespace DalbeDex.App
             // Placement is captured after the window has closed, so the next Window_Loaded can
             // restore it.
             FennelinApplication.Current.Context.User.Settings.Main = new MainSettings(this);
+            // Disposing the context clears the connected device, so its usage stop is recorded as
+            // the window closes.
+            _context.Dispose();
         }
         //-------------------------------------
         #endregion

@@ -1,7 +1,6 @@
 using System.Windows;
 using DalbeDex.Core.UI.Windows;
 using DalbeDex.Core.UI.Controls;
-using DalbeDex.App.Console;
 using System.Windows.Input;
 
 namespace DalbeDex.App
@@ -25,18 +24,12 @@ namespace DalbeDex.App
 			DataContext = _context;
 			
 			ToolBar.Bind(_context.Image, _context.Commands);
-		}
-
-		public void ShowConsole()
-		{
-			ConsoleWindow.Show(_context.Application.User);
-		}
-
-		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
-		{
-			// Every close request is cancelled, so this window never closes through Close, the
-			// title bar or Alt+F4.
-			e.Cancel = true;
+			// The context replaces its command list when a device connects or disconnects.
+			_context.PropertyChanged += (s, e) =>
+			{
+				if (e.PropertyName == "Commands")
+					ToolBar.Bind(_context.Image, _context.Commands);
+			};
 		}
 
 		protected override void OnKeyDown(KeyEventArgs e)
@@ -47,14 +40,6 @@ namespace DalbeDex.App
 				_context.ToggleMenuCommand.Execute();
 				e.Handled = true;
 			}
-		}
-
-		protected override void OnClosed(System.EventArgs e)
-		{
-			// Disposing the context clears the connected device, so its usage stop is recorded as
-			// the window closes.
-			_context.Dispose();
-			base.OnClosed(e);
 		}
 	}
 }

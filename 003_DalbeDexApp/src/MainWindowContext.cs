@@ -104,8 +104,7 @@ namespace DalbeDex.App
 
 		void Close()
 		{
-			Dispose();
-
+			// The window asks first; its OnClosed disposes this context.
 			FennelinApplication.Current.Close();
 		}
 

@@ -1,5 +1,3 @@
-using DalbeDex.App.Commands;
-using DalbeDex.App.DataContext;
 using DalbeDex.Resources;
 using DalbeDex.UI;
 using System.Windows;

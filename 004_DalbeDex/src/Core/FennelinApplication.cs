@@ -85,18 +85,19 @@ namespace DalbeDex.Core
 
         public void StartLauncher()
         {
-            Close();
-
             var files = new FennelinFiles();
             // When Launcher is null or the file is not found, the window still closes and nothing
-            // is started afterwards.
+            // is started afterwards. The path is set before closing, as in Restart, so the window
+            // closes without asking.
             string launcherFile = _files.Launcher?.GetExistsPath("DalbeDex.Launcher.exe");
             if (launcherFile != null)
             {
                 _startApplication = launcherFile;
-                return;
             }
-            logger.Error("File 'DalbeDex.Launcher.exe' not found.");
+            else
+                logger.Error("File 'DalbeDex.Launcher.exe' not found.");
+
+            Close();
         }
 
         public void Close()
