@@ -20,7 +20,8 @@ namespace DalbeDex.App
 
         /// <summary>
         /// The dispatcher of the running application; null where no application runs, or where
-        /// the runtime has no WPF (tests under Mono).
+        /// the runtime has no WPF (tests under Mono, whose dispatcher has only the Delegate forms
+        /// of Invoke used here).
         /// </summary>
         private static Dispatcher GetDispatcher()
         {
@@ -43,7 +44,7 @@ namespace DalbeDex.App
             if (dispatcher == null || dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke((Delegate)action);
         }
 
         public static T Invoke<T>(Func<T> func)
@@ -51,7 +52,7 @@ namespace DalbeDex.App
             var dispatcher = GetDispatcher();
             if (dispatcher == null || dispatcher.CheckAccess())
                 return func();
-            return dispatcher.Invoke(func);
+            return (T)dispatcher.Invoke((Delegate)func);
         }
 
         public static void BeginInvoke(Action action)
@@ -60,7 +61,7 @@ namespace DalbeDex.App
             if (dispatcher == null)
                 action();
             else
-                dispatcher.BeginInvoke(action);
+                dispatcher.BeginInvoke((Delegate)action);
         }
 
         public static bool Question(string message)
