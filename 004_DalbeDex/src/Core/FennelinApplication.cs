@@ -1,9 +1,6 @@
 using NLog;
 using DalbeDex.Core.DataContexts;
 using DalbeDex.Core.Utils;
-using DalbeDex.Data;
-using DalbeDex.Data.Types;
-using DalbeDex.Modules.Core;
 using System;
 using System.Diagnostics;
 using System.IO;
