@@ -1,0 +1,1 @@
+SP_BLOCK_REF = __SP_TYPE(SP_BLOCK_REF, {}, __SP_Block)

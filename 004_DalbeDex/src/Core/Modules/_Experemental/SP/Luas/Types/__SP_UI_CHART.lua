@@ -1,0 +1,6 @@
+-- Accept() shows the points added to its lines since the last call.
+SP_UI_CHART = __SP_UI_TYPE(SP_UI_CHART, {
+    Accept = function(self)
+        SP_UI_ChartAccept(__SP_Hndl(self))
+    end,
+})

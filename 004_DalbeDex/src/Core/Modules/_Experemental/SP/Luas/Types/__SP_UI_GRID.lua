@@ -1,0 +1,5 @@
+-- The screen's two grids are SP_UI_ROOT_GRID and SP_UI_SECOND_GRID.
+SP_UI_GRID = __SP_UI_TYPE(SP_UI_GRID, {}, __SP_UI_Container)
+
+SP_UI_ROOT_GRID = __SP_Wrap(SP_UI_ROOT_GRID_HNDL)
+SP_UI_SECOND_GRID = __SP_Wrap(SP_UI_SECOND_GRID_HNDL)

@@ -1,0 +1,12 @@
+-- The value types: given as Type to block and stream reads and writes and to validators.
+SP_INT8 = __SP_TYPE(SP_INT8)
+SP_INT16 = __SP_TYPE(SP_INT16)
+SP_INT32 = __SP_TYPE(SP_INT32)
+SP_UINT8 = __SP_TYPE(SP_UINT8)
+SP_UINT16 = __SP_TYPE(SP_UINT16)
+SP_UINT32 = __SP_TYPE(SP_UINT32)
+SP_IQ20 = __SP_TYPE(SP_IQ20)
+SP_IQ22 = __SP_TYPE(SP_IQ22)
+SP_SMEAS = __SP_TYPE(SP_SMEAS)
+SP_SPRC = __SP_TYPE(SP_SPRC)
+SP_ASCII = __SP_TYPE(SP_ASCII)
