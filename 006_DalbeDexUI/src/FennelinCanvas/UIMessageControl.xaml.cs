@@ -6,6 +6,7 @@ namespace DalbeDex.UI.FennelinCanvas
     using DalbeDex.Core.Modules._Experemental.UI.Objects;
     using DalbeDex.Core.Modules._Experemental.UI.Args;
     using DalbeDex.Core.Modules._Experemental.UI;    
+    using DalbeDex.Core.Modules._Experemental.Common.Utils;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using System.Windows.Controls;
