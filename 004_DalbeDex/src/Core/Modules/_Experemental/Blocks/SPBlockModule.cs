@@ -1,4 +1,4 @@
-using System;
+using DalbeDex.Core.Luas;
 using DalbeDex.Core.Modules._Experemental.Blocks.Args;
 using DalbeDex.Core.Modules._Experemental.Blocks.Objects;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
@@ -76,14 +76,17 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks
             if (args == null)
                 throw SPErrModule.WrongProps("SPBlockWriteArgs");
 
+            // A table reaches an object member of the args as a LuaTableWrapper; the value type
+            // reads a LuaTable.
+            var value = args.Value is LuaTableWrapper table ? table.ToLua(Factory) : args.Value;
             var type = GetValType(args.Type);
-            obj.Write(args.Offset ?? 0, type.ToBytes(args.Value, args.Size ?? 1), args.Callback);
+            obj.Write(args.Offset ?? 0, type.ToBytes(value, args.Size ?? 1), args.Callback);
         }
 
         /// <summary>
         /// Copies Size bytes from Offset of the block to TargetOffset of Target.
         /// </summary>
-        [PlatformFunction(86, Type = PlatformFunctionType.ObjProp)]
+        [PlatformFunction(89, Type = PlatformFunctionType.ObjProp)]
         public void Copy(SP_Block obj, SPBlockCopyArgs args)
         {
             if (obj == null)
