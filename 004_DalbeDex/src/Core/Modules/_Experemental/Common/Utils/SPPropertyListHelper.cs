@@ -23,10 +23,12 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Utils
             var value = GetValue(table, name);
             if (value != null)
             {
-                // Lua numbers arrive as double, and the cast truncates toward zero, so 3.9 gives 3
-                // and -3.9 gives -3.
+                // Lua integers arrive as long, other numbers as double, and the cast truncates
+                // toward zero, so 3.9 gives 3 and -3.9 gives -3.
                 if (value is double)
                     return (int)(double)value;
+                if (value is long)
+                    return (int)(long)value;
                 if (value is int)
                     return (int)value;
             }
@@ -39,6 +41,8 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Utils
             {
                 if (value is double)
                     return (byte)(double)value;
+                if (value is long)
+                    return (byte)(long)value;
                 // In the default unchecked context an int keeps only its low 8 bits, so 300
                 // becomes 44.
                 if (value is int)
@@ -56,6 +60,8 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Utils
                 // An int is widened so that integer-valued properties still read as numbers.
                 if (value is int)
                     return (int)value;
+                if (value is long)
+                    return (long)value;
                 if (value is double)
                     return (double)value;
             }
