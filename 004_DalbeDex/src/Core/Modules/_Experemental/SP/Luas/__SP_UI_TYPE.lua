@@ -7,7 +7,5 @@ end
 
 -- Methods of the objects that hold others (grids and panels).
 __SP_UI_Container = __SP_Inherit({
-    ClearChildren = function(self)
-        SP_UI_ClearChildren(__SP_Hndl(self))
-    end,
+    ClearChildren = __SP_Method(SP_UI_ClearChildren),
 }, __SP_UI_Object)

@@ -72,6 +72,21 @@ function __SP_ToC(value)
     return value
 end
 
+-- A method that calls the module function f with the object's handle and the values given,
+-- converted by __SP_ToC.
+function __SP_Method(f)
+    return function(self, ...)
+        local count = select("#", ...)
+        local args = { ... }
+        for i = 1, count do
+            if args[i] ~= nil then
+                args[i] = __SP_ToC(args[i])
+            end
+        end
+        return f(__SP_Hndl(self), table.unpack(args, 1, count))
+    end
+end
+
 -- What the script gets: object tables from C# become script objects.
 function __SP_FromC(value)
     if __SP_IsObject(value) and getmetatable(value) == nil then

@@ -1,6 +1,4 @@
--- A cache over a region of a Device; LoadFirmware(args) writes a firmware into it.
+-- A cache over a region of a Device; LoadFirmware{Id, Key, Callback} writes a firmware into it.
 SP_FENNELIN_REGION = __SP_TYPE(SP_FENNELIN_REGION, {
-    LoadFirmware = function(self, args)
-        SP_FENNELIN_LoadFirmware(__SP_Hndl(self), __SP_ToC(args or {}))
-    end,
+    LoadFirmware = __SP_Method(SP_FENNELIN_LoadFirmware),
 }, __SP_Cache)

@@ -1,17 +1,9 @@
 -- Methods of every file: Open{Callback}, Close{Callback}, StartWatch(), StopWatch().
 __SP_FS_File = __SP_Inherit({
-    Open = function(self, args)
-        SP_FS_File_Open(__SP_Hndl(self), __SP_ToC(args or {}))
-    end,
-    Close = function(self, args)
-        SP_FS_File_Close(__SP_Hndl(self), __SP_ToC(args or {}))
-    end,
-    StartWatch = function(self)
-        SP_FS_File_StartWatch(__SP_Hndl(self))
-    end,
-    StopWatch = function(self)
-        SP_FS_File_StopWatch(__SP_Hndl(self))
-    end,
+    Open = __SP_Method(SP_FS_File_Open),
+    Close = __SP_Method(SP_FS_File_Close),
+    StartWatch = __SP_Method(SP_FS_File_StartWatch),
+    StopWatch = __SP_Method(SP_FS_File_StopWatch),
 }, __SP_Object)
 
 -- A file read and written as a cache.
