@@ -22,11 +22,13 @@ namespace DalbeDex.Threading
         private class ThreadQueueTask : IThreadQueueTask
         {
             private readonly Func<Lua, object> _work;
+            private readonly object _error;
             private readonly TaskCompletionSource<object> _result;
 
-            public ThreadQueueTask(Func<Lua, object> work)
+            public ThreadQueueTask(Func<Lua, object> work, object error)
             {
                 _work = work;
+                _error = error;
                 // Continuations run off the Lua thread, so a waiting caller never holds it.
                 _result = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
             }
@@ -38,7 +40,7 @@ namespace DalbeDex.Threading
 
             public void Run(LuaThreadQueue queue)
             {
-                _result.TrySetResult(queue.Execute(_work));
+                _result.TrySetResult(queue.Execute(_work, _error));
             }
 
             public void Cancel()
@@ -179,14 +181,14 @@ namespace DalbeDex.Threading
         private object Run(Func<Lua, object> work)
         {
             if (Thread.CurrentThread == _thread)
-                return Execute(work);
+                return Execute(work, CoreModule.RESULT_ERROR);
 
-            return Enqueue(work).Wait().Result;
+            return Enqueue(work, CoreModule.RESULT_ERROR).Wait().Result;
         }
 
-        private ThreadQueueTask Enqueue(Func<Lua, object> work)
+        private ThreadQueueTask Enqueue(Func<Lua, object> work, object error = null)
         {
-            var task = new ThreadQueueTask(work);
+            var task = new ThreadQueueTask(work, error);
             try
             {
                 _queue.Add(task);
@@ -200,10 +202,10 @@ namespace DalbeDex.Threading
         }
 
         /// <summary>
-        /// A failing script or function is logged with its stack traceback and gives
-        /// RESULT_ERROR.
+        /// A failing script or function is logged with its stack traceback and gives error:
+        /// RESULT_ERROR to a Run call, null to queued work.
         /// </summary>
-        private object Execute(Func<Lua, object> work)
+        private object Execute(Func<Lua, object> work, object error)
         {
             try
             {
@@ -213,7 +215,7 @@ namespace DalbeDex.Threading
             {
                 logger.Error(ex);
                 _platform.LogError(ex.Message);
-                return CoreModule.RESULT_ERROR;
+                return error;
             }
         }
 
