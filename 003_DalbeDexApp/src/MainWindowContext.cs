@@ -51,6 +51,7 @@ namespace DalbeDex.App
 			_image.ByResource(DEFAULT_MENU_IMAGE);
 
 			LogoutCommand = new CommandContext(() => Logout());
+			LoginCommand = new CommandContext(() => Login());
 			ExitCommand = new CommandContext(() => Close());
 			ShowConsoleCommand = new CommandContext(() => ShowConsole());
 			ToggleMenuCommand = new CommandContext(() => ToggleMenu());
@@ -225,6 +226,8 @@ namespace DalbeDex.App
 		#region properties
 
 		public CommandContext LogoutCommand { get; }
+
+		public CommandContext LoginCommand { get; }
 
 		public CommandContext ExitCommand { get; }
 
