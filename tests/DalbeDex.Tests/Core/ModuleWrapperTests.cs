@@ -1,0 +1,38 @@
+using System;
+using NLua;
+using DalbeDex.Core.Modules._Experemental.Errors;
+using DalbeDex.Core.Platforms.Wrappers;
+using DalbeDex.Modules;
+using Xunit;
+
+namespace DalbeDex.Tests.Core
+{
+    /// <summary>
+    /// A device script calls the platform's modules by the names ModuleWrapper registers in its
+    /// Lua state, with Lua integers (long) and tables as arguments.
+    /// </summary>
+    public class ModuleWrapperTests
+    {
+        [Fact]
+        public void ScriptCallsModuleConstantsAndFunctionsByTheirPrefixedNames()
+        {
+            using (var lua = new Lua())
+            {
+                new ModuleWrapper(new CoreModule()).Register(lua);
+                new ModuleWrapper(new SPErrModule(null, new ModulesWithoutUI())).Register(lua);
+
+                var results = lua.DoString(
+                    "return CORE_RESULT_ERROR, SP_ERR_WRONG_PROPS, CORE_ToHex({ 1, 171, 255 }), " +
+                    "CORE_GetBits(0xF0, 4, 7), CORE_Int32ToStr(42), CORE_Int32ToStr(7, '000'), CORE_StrToInt32('1 024')");
+
+                Assert.Equal(1L, Convert.ToInt64(results[0]));
+                Assert.Equal(-3L, Convert.ToInt64(results[1]));
+                Assert.Equal("01ABFF", results[2]);
+                Assert.Equal(15.0, Convert.ToDouble(results[3]));
+                Assert.Equal("42", results[4]);
+                Assert.Equal("007", results[5]);
+                Assert.Equal(1024L, Convert.ToInt64(results[6]));
+            }
+        }
+    }
+}
