@@ -13,6 +13,7 @@ using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
 using DalbeDex.Core.Modules._Experemental.Common.PropertyLists;
 using DalbeDex.Core.Modules._Experemental.Connections;
 using DalbeDex.Core.Modules._Experemental.Errors;
+using DalbeDex.Core.Modules._Experemental.Fennelin;
 using DalbeDex.Core.Modules._Experemental.FS;
 using DalbeDex.Core.Modules._Experemental.Objects;
 using DalbeDex.Core.Modules._Experemental.SP;
@@ -46,12 +47,14 @@ namespace DalbeDex.Tests.Core
             Cache = new SPCacheModule(null, this);
             Thread = new SPThreadModule(null, this);
             Stream = new SPStreamModule(null, this);
+            Fennelin = new SPFennelinModule(null, this);
         }
 
         public SPObjModule Obj { get; }
         public SPCacheModule Cache { get; }
         public SPThreadModule Thread { get; }
         public SPStreamModule Stream { get; }
+        public SPFennelinModule Fennelin { get; }
 
         public DalbeDex.Platforms.Platform Platform => null;
         public SP_Hash Objects => _objects;
@@ -94,6 +97,29 @@ namespace DalbeDex.Tests.Core
                 return _events.Where(e => e.Item1 == evnt).Select(e => e.Item2).ToArray();
         }
 
+        public static SPPropertyList Props(params object[] pairs)
+        {
+            var list = new SPPropertyList();
+            for (var i = 0; i < pairs.Length; i += 2)
+                list.CreateProperty((string)pairs[i]).Value = pairs[i + 1];
+            return list;
+        }
+
+        /// <summary>Creates an object as a script's SP_OBJ_Create does, with integers as Lua gives them.</summary>
+        public T Create<T>(SP_Type type, params object[] pairs) where T : class, SP_Object
+        {
+            var handle = Obj.Create(type, Props(pairs));
+            Assert.True(handle > 0, "SP_OBJ_Create gave " + handle);
+            return (T)Objects[handle];
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
         public event SPEventHandler OnEvent;
 
         public void Dispose()
@@ -105,34 +131,11 @@ namespace DalbeDex.Tests.Core
     {
         private readonly ModulesWithoutUI _sp = new ModulesWithoutUI();
 
-        private static SPPropertyList Props(params object[] pairs)
-        {
-            var list = new SPPropertyList();
-            for (var i = 0; i < pairs.Length; i += 2)
-                list.CreateProperty((string)pairs[i]).Value = pairs[i + 1];
-            return list;
-        }
-
-        /// <summary>Creates an object as a script's SP_OBJ_Create does, with integers as Lua gives them.</summary>
-        private T Create<T>(SP_Type type, params object[] pairs) where T : class, SP_Object
-        {
-            var handle = _sp.Obj.Create(type, Props(pairs));
-            Assert.True(handle > 0, "SP_OBJ_Create gave " + handle);
-            return (T)_sp.Objects[handle];
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(50);
-            Assert.True(condition());
-        }
-
         [Fact]
         public void BlockWriteReadAndCopy_CarryAUInt16ThroughTwoMemoryBlocks()
         {
-            var block = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
-            var target = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
+            var block = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
+            var target = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
 
             _sp.SPBlockModule.Write(block, new SPBlockWriteArgs { Offset = 2, Type = _sp.SPModule.SPUint16Type, Value = 4660L });
             _sp.SPBlockModule.Copy(block, new SPBlockCopyArgs { Target = target, Offset = 2, TargetOffset = 5, Size = 2 });
@@ -145,7 +148,7 @@ namespace DalbeDex.Tests.Core
         [Fact]
         public void WrongHandlesAndProperties_GiveTheirErrorCodes()
         {
-            var block = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
+            var block = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 8L);
 
             var pastTheEnd = Assert.Throws<PlatformModuleException>(() =>
                 _sp.SPBlockModule.Read(block, new SPBlockReadArgs { Offset = 7, Type = _sp.SPModule.SPUint16Type }));
@@ -154,28 +157,28 @@ namespace DalbeDex.Tests.Core
 
             Assert.Equal(SPErrModule.WRONG_PROPS, pastTheEnd.ErrorCode);
             Assert.Equal(SPErrModule.WRONG_HNDL, noBlock.ErrorCode);
-            Assert.Equal(SPErrModule.WRONG_HNDL, _sp.Obj.Create(block, Props("Size", 8L)));
-            Assert.Equal(SPErrModule.WRONG_PROPS, _sp.Obj.Update(block, Props("Length", 8L)));
-            Assert.Equal(SPErrModule.WRONG_PROPS, _sp.Obj.Update(block, Props("Size", "eight")));
+            Assert.Equal(SPErrModule.WRONG_HNDL, _sp.Obj.Create(block, ModulesWithoutUI.Props("Size", 8L)));
+            Assert.Equal(SPErrModule.WRONG_PROPS, _sp.Obj.Update(block, ModulesWithoutUI.Props("Length", 8L)));
+            Assert.Equal(SPErrModule.WRONG_PROPS, _sp.Obj.Update(block, ModulesWithoutUI.Props("Size", "eight")));
             Assert.Equal(SPErrModule.WRONG_HNDL, _sp.Obj.Destroy(null));
         }
 
         [Fact]
         public void CachePullAndPush_FollowTheBlockBehindTheCache()
         {
-            var block = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
+            var block = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
             block.Write(0, new byte[] { 1, 2, 3, 4 }, null);
-            var cache = Create<SP_BLOCK_CACHE>(_sp.SPBlockModule.SPBlockCacheType, "Block", block);
+            var cache = _sp.Create<SP_BLOCK_CACHE>(_sp.SPBlockModule.SPBlockCacheType, "Block", block);
 
             _sp.Cache.Pull(cache);
-            WaitFor(() => _sp.Events(SPCacheModule.ON_PULL).Length == 1);
+            ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PULL).Length == 1);
             Assert.Equal(0, _sp.Events(SPCacheModule.ON_PULL)[0]);
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, cache.Read(0, 4, null));
             Assert.True(_sp.Cache.State(cache, new SPSegment(0, 4), SPCacheModule.VALIDATED));
 
             _sp.SPBlockModule.Write(cache, new SPBlockWriteArgs { Offset = 1, Value = 9L });
             _sp.Cache.Push(cache);
-            WaitFor(() => _sp.Events(SPCacheModule.ON_PUSH).Length == 1);
+            ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PUSH).Length == 1);
             Assert.Equal(0, _sp.Events(SPCacheModule.ON_PUSH)[0]);
             Assert.Equal(new byte[] { 1, 9, 3, 4 }, block.Buffer);
         }
@@ -183,10 +186,10 @@ namespace DalbeDex.Tests.Core
         [Fact]
         public void ThreadTimer_TicksWhileItsPeriodIsAboveZero()
         {
-            var timer = Create<SP_Object>(_sp.Thread.SPTimerType, "Period", 20L);
-            WaitFor(() => _sp.Events(SPThreadModule.ON_TICK).Length >= 3);
+            var timer = _sp.Create<SP_Object>(_sp.Thread.SPTimerType, "Period", 20L);
+            ModulesWithoutUI.WaitFor(() => _sp.Events(SPThreadModule.ON_TICK).Length >= 3);
 
-            Assert.Equal(SPModule.OK, _sp.Obj.Update(timer, Props("Period", 0L)));
+            Assert.Equal(SPModule.OK, _sp.Obj.Update(timer, ModulesWithoutUI.Props("Period", 0L)));
             Thread.Sleep(60);
             var ticks = _sp.Events(SPThreadModule.ON_TICK).Length;
             Thread.Sleep(100);
@@ -196,15 +199,15 @@ namespace DalbeDex.Tests.Core
         [Fact]
         public void StreamFifo_CarriesBytesWrittenFromOneBlockIntoAnother()
         {
-            var source = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
+            var source = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
             source.Write(0, new byte[] { 5, 6, 7, 8 }, null);
-            var target = Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
-            var fifo = Create<SP_Object>(_sp.Stream.SPFifoType);
+            var target = _sp.Create<SP_BLOCK_MEM>(_sp.SPBlockModule.SPBlockMemType, "Size", 4L);
+            var fifo = _sp.Create<SP_Object>(_sp.Stream.SPFifoType);
 
             _sp.Stream.Read((SPStream)fifo, new SPStreamBlockArgs { Block = target, Offset = 1, Size = 3 });
             _sp.Stream.Write((SPStream)fifo, new SPStreamBlockArgs { Block = source, Offset = 1, Size = 3 });
 
-            WaitFor(() => _sp.Events(SPStreamModule.ON_READ).Length == 1);
+            ModulesWithoutUI.WaitFor(() => _sp.Events(SPStreamModule.ON_READ).Length == 1);
             Assert.Equal(new byte[] { 0, 6, 7, 8 }, target.Buffer);
         }
     }

@@ -1,0 +1,50 @@
+using DalbeDex.Core.Modules._Experemental.Blocks.Args;
+using DalbeDex.Core.Modules._Experemental.Caches;
+using DalbeDex.Core.Modules._Experemental.Connections.Objects;
+using DalbeDex.Core.Modules._Experemental.Fennelin.Objects;
+using DalbeDex.Tests.Providers;
+using Xunit;
+
+namespace DalbeDex.Tests.Core
+{
+    /// <summary>
+    /// A script's SP_FENNELIN_DEVICE over an SP_CONN_UART, against the stand-in device.
+    /// </summary>
+    public class SPFennelinDeviceTests : IClassFixture<StandInDevices>
+    {
+        private readonly StandInDevices _devices;
+        private readonly ModulesWithoutUI _sp = new ModulesWithoutUI();
+
+        public SPFennelinDeviceTests(StandInDevices devices)
+        {
+            _devices = devices;
+        }
+
+        [Fact]
+        public void RegionPushThenPull_CarryAValueToTheDeviceAndBackIntoAnotherRegion()
+        {
+            var uart = _sp.Create<SP_CONN_UART>(_sp.SPConnModule.SPConnUartType, "Port", _devices.Full);
+            var device = _sp.Create<SP_FENNELIN_DEVICE>(_sp.Fennelin.SPDeviceType, "Connection", uart);
+            _sp.SPConnModule.Connect(device);
+            try
+            {
+                var written = _sp.Create<SP_FENNELIN_REGION>(_sp.Fennelin.SPRegionType, "Device", device, "Number", 3L, "StartAddress", 16L, "Size", 8L);
+                var read = _sp.Create<SP_FENNELIN_REGION>(_sp.Fennelin.SPRegionType, "Device", device, "Number", 3L, "StartAddress", 16L, "Size", 8L);
+
+                _sp.SPBlockModule.Write(written, new SPBlockWriteArgs { Offset = 2, Type = _sp.SPModule.SPUint32Type, Value = 0xDEADBEEFL });
+                _sp.Cache.Push(written);
+                ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PUSH).Length == 1);
+                _sp.Cache.Pull(read);
+                ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PULL).Length == 1);
+
+                Assert.Equal(new object[] { 0 }, _sp.Events(SPCacheModule.ON_PUSH));
+                Assert.Equal(new object[] { 0 }, _sp.Events(SPCacheModule.ON_PULL));
+                Assert.Equal(0xDEADBEEFL, System.Convert.ToInt64(_sp.SPBlockModule.Read(read, new SPBlockReadArgs { Offset = 2, Type = _sp.SPModule.SPUint32Type })));
+            }
+            finally
+            {
+                _sp.SPConnModule.Disconnect(device);
+            }
+        }
+    }
+}
