@@ -1,5 +1,6 @@
 using DalbeDex.Core.Modules._Experemental.Blocks.Args;
 using DalbeDex.Core.Modules._Experemental.Caches;
+using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
 using DalbeDex.Core.Modules._Experemental.Connections.Objects;
 using DalbeDex.Core.Modules._Experemental.Fennelin.Objects;
 using DalbeDex.Tests.Providers;
@@ -40,6 +41,28 @@ namespace DalbeDex.Tests.Core
                 Assert.Equal(new object[] { 0 }, _sp.Events(SPCacheModule.ON_PUSH));
                 Assert.Equal(new object[] { 0 }, _sp.Events(SPCacheModule.ON_PULL));
                 Assert.Equal(0xDEADBEEFL, System.Convert.ToInt64(_sp.SPBlockModule.Read(read, new SPBlockReadArgs { Offset = 2, Type = _sp.SPModule.SPUint32Type })));
+            }
+            finally
+            {
+                _sp.SPConnModule.Disconnect(device);
+            }
+        }
+
+        [Fact]
+        public void Pull_PastTheDevicesMemory_CallsBackWithAnErrorAndLeavesTheRegionInvalid()
+        {
+            var uart = _sp.Create<SP_CONN_UART>(_sp.SPConnModule.SPConnUartType, "Port", _devices.Full);
+            var device = _sp.Create<SP_FENNELIN_DEVICE>(_sp.Fennelin.SPDeviceType, "Connection", uart);
+            _sp.SPConnModule.Connect(device);
+            try
+            {
+                var region = _sp.Create<SP_FENNELIN_REGION>(_sp.Fennelin.SPRegionType, "Device", device, "Number", 1L, "StartAddress", 4090L, "Size", 16L);
+
+                _sp.Cache.Pull(region);
+                ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PULL).Length == 1);
+
+                Assert.Equal(new object[] { -1 }, _sp.Events(SPCacheModule.ON_PULL));
+                Assert.True(_sp.Cache.State(region, new SPSegment(0, 16), SPCacheModule.INVALIDATED));
             }
             finally
             {
