@@ -4,14 +4,14 @@ using System.Windows.Controls;
 namespace DalbeDex.UI.Controls
 {
     /// <summary>
-    /// Grid inside a scroll viewer inside a border; children go to the grid. Scrolling is off
+    /// Panel inside a scroll viewer inside a border; children go to the panel. Scrolling is off
     /// until the script asks for it.
     /// </summary>
-    public class ScrollableGrid : ContentControl, IChildContainer
+    public abstract class ScrollableContainer<T> : ContentControl, IChildContainer where T : Panel, new()
     {
-        public ScrollableGrid()
+        protected ScrollableContainer()
         {
-            Container = new Grid();
+            Container = new T();
             ScrollViewer = new ScrollViewer
             {
                 Content = Container,
@@ -22,7 +22,7 @@ namespace DalbeDex.UI.Controls
             Content = Border;
         }
 
-        public Grid Container { get; }
+        public T Container { get; }
 
         public Border Border { get; }
 
@@ -37,5 +37,19 @@ namespace DalbeDex.UI.Controls
         {
             Container.Children.Remove(child);
         }
+    }
+
+    /// <summary>
+    /// Grid of the canvas, scrollable on request.
+    /// </summary>
+    public class ScrollableGrid : ScrollableContainer<Grid>
+    {
+    }
+
+    /// <summary>
+    /// Stack panel of the canvas, scrollable on request.
+    /// </summary>
+    public class ScrollableStackPanel : ScrollableContainer<StackPanel>
+    {
     }
 }
