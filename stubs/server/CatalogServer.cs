@@ -78,6 +78,8 @@ namespace DalbeDex.StubServer
                 case "GET locales": return ReadJson("locales.json");
                 case "GET measurements": return ReadJson("measurements.json");
                 case "POST statistics": return AddStatistic(request);
+                // The app's build of the version in version.txt, downloaded by its updater.
+                case "GET build": return ReadFile("Build.zip");
             }
             if (parts[0] == "users")
                 return _users.Route(request, response, method + " " + string.Join("/", parts));
