@@ -1,19 +1,15 @@
-using System;
+using DalbeDex.Core.Events;
 
 namespace DalbeDex.Core.Modules._Experemental.Common.Args
 {
     /// <summary>
-    /// The value of a property before and after a change.
+    /// The value of a property before and after a change; the SP name of ChangedEventArgs.
     /// </summary>
-    public class SPValueEventArgs<T> : EventArgs
+    public class SPValueEventArgs<T> : ChangedEventArgs<T>
     {
         public SPValueEventArgs(T oldValue, T newValue)
+            : base(oldValue, newValue)
         {
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        public T OldValue { get; }
-        public T NewValue { get; }
     }
 }
