@@ -1,6 +1,7 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using NLua;
+using DalbeDex.Core.Utils;
 using DalbeDex.Platforms;
 
 namespace DalbeDex.Utils
@@ -15,12 +16,7 @@ namespace DalbeDex.Utils
         /// </summary>
         public static byte[] ToByteArray(this LuaTable table)
         {
-            var list = new List<byte>();
-            for (long i = 1; table[i] != null; i++)
-            {
-                list.Add(Convert.ToByte(table[i]));
-            }
-            return list.ToArray();
+            return LuaHelper.ToArray(table).Select(Convert.ToByte).ToArray();
         }
 
         /// <summary>
