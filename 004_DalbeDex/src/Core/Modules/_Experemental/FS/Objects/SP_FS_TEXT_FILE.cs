@@ -42,11 +42,8 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
         }
 
         public override void Dispose() {
+            // Closing drops the reader and the writer (BeforeClose).
             CloseFile();
-            if(_streamReader != null) {
-                _streamReader.Dispose();
-                _streamReader = null;
-            }
             base.Dispose();
         }
 
