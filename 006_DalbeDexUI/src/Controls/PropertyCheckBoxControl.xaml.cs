@@ -143,7 +143,7 @@ namespace DalbeDex.UI.Controls
         /// change. Plain strings clear Tag, so they are not re-resolved. Returns false when the key
         /// has neither form.
         /// </summary>
-        private bool SetLabel(TextBlock label, LuaTableWrapper settings, string name, Platform platform)
+        internal static bool SetLabel(TextBlock label, LuaTableWrapper settings, string name, Platform platform)
         {
             string text = settings.GetString(name);
             LuaTableWrapper table = settings.GetTable(name);
@@ -163,7 +163,7 @@ namespace DalbeDex.UI.Controls
             return false;
         }
 
-        private void UpdateLabel(TextBlock label, Platform platform)
+        internal static void UpdateLabel(TextBlock label, Platform platform)
         {
             if (label.Tag is LuaTableWrapper table)
             {

@@ -56,57 +56,24 @@ namespace DalbeDex.UI.Controls
 
         public virtual void Init(LuaTableWrapper settings, Platform platform)
         {
-            _changedColor = GetBrush(settings, "shortLabelChangedColor") ?? _changedColor;
-            _unchangedColor = GetBrush(settings, "shortLabelUnchangedColor") ?? _unchangedColor;
-            _changedForegroundColor = GetBrush(settings, "shortLabelChangedForegroundColor") ?? _changedForegroundColor;
-            _unchangedForegroundColor = GetBrush(settings, "shortLabelUnchangedForegroundColor") ?? _unchangedForegroundColor;
+            _changedColor = settings.GetBrush("shortLabelChangedColor") ?? _changedColor;
+            _unchangedColor = settings.GetBrush("shortLabelUnchangedColor") ?? _unchangedColor;
+            _changedForegroundColor = settings.GetBrush("shortLabelChangedForegroundColor") ?? _changedForegroundColor;
+            _unchangedForegroundColor = settings.GetBrush("shortLabelUnchangedForegroundColor") ?? _unchangedForegroundColor;
 
-            SetLabel(_label, settings, "label", platform);
-            SetLabel(_shortLabel, settings, "shortLabel", platform);
-            SetLabel(_toolTipLabel, settings, "tooltip", platform);
+            PropertyCheckBoxControl.SetLabel(_label, settings, "label", platform);
+            PropertyCheckBoxControl.SetLabel(_shortLabel, settings, "shortLabel", platform);
+            PropertyCheckBoxControl.SetLabel(_toolTipLabel, settings, "tooltip", platform);
             _toolTip.Visibility = string.IsNullOrEmpty(_toolTipLabel.Text) ? Visibility.Hidden : Visibility.Visible;
 
             UpdateState();
         }
 
-        private static Brush GetBrush(LuaTableWrapper settings, string name)
-        {
-            var color = settings.GetString(name);
-            return color == null ? null : new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
-        }
-
-        /// <summary>
-        /// A resource table is kept in Tag, so UpdateTextSettings can look it up again after a
-        /// language change; a plain string clears it. An absent key leaves the label as it is.
-        /// </summary>
-        private static void SetLabel(TextBlock label, LuaTableWrapper settings, string name, Platform platform)
-        {
-            var table = settings.GetTable(name);
-            var text = settings.GetString(name);
-
-            if (table != null)
-            {
-                label.Text = platform.Resources.GetString(table);
-                label.Tag = table;
-            }
-            else if (text != null)
-            {
-                label.Text = text;
-                label.Tag = null;
-            }
-        }
-
-        private static void UpdateLabel(TextBlock label, Platform platform)
-        {
-            if (label.Tag is LuaTableWrapper table)
-                label.Text = platform.Resources.GetString(table);
-        }
-
         public void UpdateTextSettings(Platform platform)
         {
-            UpdateLabel(_label, platform);
-            UpdateLabel(_shortLabel, platform);
-            UpdateLabel(_toolTipLabel, platform);
+            PropertyCheckBoxControl.UpdateLabel(_label, platform);
+            PropertyCheckBoxControl.UpdateLabel(_shortLabel, platform);
+            PropertyCheckBoxControl.UpdateLabel(_toolTipLabel, platform);
         }
 
         private void UpdateState()
