@@ -335,6 +335,8 @@ namespace DalbeDex.App.Splash.Login
         //-------------------------------
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
+            // A failed attempt may have left a user here; cancel always gives the guest.
+            _currentUser = null;
             EndTask();
         }
         //-------------------------------
