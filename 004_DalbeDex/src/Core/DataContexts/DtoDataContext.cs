@@ -56,7 +56,9 @@ namespace DalbeDex.Core.DataContexts
             {
                 _dto = value;
                 ID = value?.ID;
-                OnDtoChanged(value);
+                // A null DTO (an uninstalled device left in the work area) is not translated.
+                if (value != null)
+                    OnDtoChanged(value);
                 OnPropertyChanged(nameof(Dto));
             }
         }
