@@ -12,8 +12,8 @@ if ports.length == 0 then
 end
 
 local connection = FENNELIN_ConnectionCreate(FENNELIN_SERIAL_PORT, { port = ports[1] })
-local relays = FENNELIN_RegionAdd(connection, { number = 0, offset = 0, length = 4 })
-local program = FENNELIN_RegionAdd(connection, { number = 1, offset = 0, length = 64 })
+local relays = FENNELIN_RegionAdd(connection, { number = 0, offset = 0, length = 4, byteOrder16 = { 1, 0 }, byteOrder32 = { 3, 2, 1, 0 } })
+local program = FENNELIN_RegionAdd(connection, { number = 1, offset = 0, length = 64, byteOrder16 = { 1, 0 }, byteOrder32 = { 3, 2, 1, 0 } })
 
 for i = 0, 3 do
   UI_CheckBoxCreate(panel, { text = "Relay " .. (i + 1), valueChanged = function(handle, on)
@@ -32,7 +32,11 @@ if firmwares ~= nil and firmwares.length > 0 then
   end
   UI_ButtonCreate(panel, { text = "Load firmware v" .. newest.version, click = function()
     FENNELIN_FirmwareLoad(connection, newest.id, program, nil, function(err)
-      CORE_Print(err or "Firmware loaded")
+      if err ~= nil then CORE_Log(err) return end
+      -- The firmware is now in the region's copy; it is written to the device from there.
+      FENNELIN_DeviceUpdate(program, function(err)
+        CORE_Print(err or "Firmware loaded")
+      end)
     end)
   end })
 end

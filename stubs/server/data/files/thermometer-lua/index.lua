@@ -14,7 +14,7 @@ local region
 local ports = FENNELIN_ComportList()
 if ports.length > 0 then
   local connection = FENNELIN_ConnectionCreate(FENNELIN_SERIAL_PORT, { port = ports[1], addressBits = FENNELIN_ADDRESS_BITS_16 })
-  region = FENNELIN_RegionAdd(connection, { number = 0, offset = 0, length = 2 })
+  region = FENNELIN_RegionAdd(connection, { number = 0, offset = 0, length = 2, byteOrder16 = { 1, 0 }, byteOrder32 = { 3, 2, 1, 0 } })
   UI_LabelUpdate(status, { text = ports[1] })
 end
 
