@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 using NLog;
 using NLua;
 using DalbeDex.Core.Platforms.Wrappers;
@@ -183,7 +184,17 @@ namespace DalbeDex.Threading
             if (Thread.CurrentThread == _thread)
                 return Execute(work, CoreModule.RESULT_ERROR);
 
-            return Enqueue(work, CoreModule.RESULT_ERROR).Wait().Result;
+            var result = Enqueue(work, CoreModule.RESULT_ERROR).Wait();
+            // A UI thread (the console, a message click) keeps its dispatcher running while it
+            // waits: the script's prints and UI calls are invoked on it.
+            var dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+            if (dispatcher != null && !result.IsCompleted)
+            {
+                var frame = new DispatcherFrame();
+                result.ContinueWith(t => dispatcher.BeginInvoke((Action)(() => frame.Continue = false)));
+                Dispatcher.PushFrame(frame);
+            }
+            return result.Result;
         }
 
         private ThreadQueueTask Enqueue(Func<Lua, object> work, object error = null)
