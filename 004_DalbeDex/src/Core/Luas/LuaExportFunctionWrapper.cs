@@ -306,10 +306,6 @@ namespace DalbeDex.Core.Luas
 		}
 
 		/// <summary>
-		/// Stubs take untyped parameters, so NLua passes raw Lua values and CallMethod does all
-		/// conversion. Renaming a stub unlinks every method with that signature.
-		/// </summary>
-		/// <summary>
 		/// Stub of every shape without its own: the script's arguments are spread over the
 		/// method's parameters, and a params parameter takes the rest.
 		/// </summary>
@@ -324,6 +320,10 @@ namespace DalbeDex.Core.Luas
 			return CallMethod(_module, _method, args);
 		}
 
+		/// <summary>
+		/// Stubs take untyped parameters, so NLua passes raw Lua values and CallMethod does all
+		/// conversion. Renaming a stub unlinks every method with that signature.
+		/// </summary>
 		private object OBJECT()
 		{
 			return CallMethod(_module, _method, new object[] { });
