@@ -5,6 +5,7 @@ using DalbeDex.Core.DataContexts;
 using DalbeDex.Core.DataContexts.Commands;
 using DalbeDex.Core.DataContexts.Objects.Devices;
 using DalbeDex.Core.Events;
+using DalbeDex.Core.Services;
 using DalbeDex.Core.UI.Splash;
 using DalbeDex.Core.UI.Splash.Loading;
 using DalbeDex.Resources;

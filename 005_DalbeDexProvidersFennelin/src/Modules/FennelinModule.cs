@@ -4,6 +4,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
     using Core.IO.Ports.Ble;
     using Core.IO.Ports.Com;
     using Core.Luas;
+    using Core.Services;
     using Core.Utils;
     using NLua;
     using Platforms;
@@ -585,7 +586,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
 
             // Usage is recorded before the local file is checked, so it is counted whether the
             // firmware comes from the cache or from the server.
-            global::DalbeDex.Services.DataManager.Stat.DeviceFirmware(this.Platform.Context.ID, this.Platform.Context.Lua?.ID, id, key);
+            DataManager.Stat.DeviceFirmware(this.Platform.Context.ID, this.Platform.Context.Lua?.ID, id, key);
 
             var path = this.Platform.Context.Folder.GetFirmwarePath(id, key);
             // A firmware file already on disk is flashed at once, so the server is only contacted

@@ -3,7 +3,7 @@ namespace DalbeDex.Core.Services
     /// <summary>
     /// Data access
     /// </summary>
-    public static class DataManager
+    public static partial class DataManager
     {
         /// <summary>
         /// Created lazily on first access to Local; the check-then-assign is not locked, so

@@ -8,7 +8,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
     using DalbeDex.Core.Modules._Experemental.Fennelin.Args;
     using DalbeDex.Core.Services;
     using DalbeDex.Core.Utils;
-    using static DalbeDex.Services.DataManager;
+    using static DalbeDex.Core.Services.DataManager;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -2,13 +2,12 @@ using System;
 using System.Threading.Tasks;
 using NLog;
 
-using DalbeDex.Core.Services;
 using DalbeDex.Core.Services.Dtos.Statistics;
 
-namespace DalbeDex.Services {
+namespace DalbeDex.Core.Services {
 
     // ---
-    public static class DataManager {
+    public static partial class DataManager {
 
         /// <summary>
         /// Usage statistics. Each call queues an action and returns at once (callers are the UI
