@@ -7,6 +7,7 @@ using DalbeDex.App.Forms;
 using DalbeDex.Core;
 using DalbeDex.Core.DataContexts.Objects.Devices;
 using DalbeDex.Core.Events;
+using DalbeDex.Core.Platforms;
 using DalbeDex.Platforms;
 using DalbeDex.Providers.Fennelin.Modules;
 using DalbeDex.Resources;

@@ -1,3 +1,5 @@
+using DalbeDex.App.Commands;
+using DalbeDex.App.DataContext;
 using DalbeDex.Resources;
 using DalbeDex.UI;
 using System.Windows;

@@ -1,4 +1,6 @@
+using DalbeDex.App.Commands;
 using DalbeDex.App.Controls.Common;
+using DalbeDex.App.DataContext.Common;
 using DalbeDex.Resources;
 using DalbeDex.UI;
 using System.Windows;
