@@ -8,13 +8,11 @@ using System.Windows.Shapes;
 
 using SharpGL;
 using SharpGL.SceneGraph;
-using SharpGL.SceneGraph.Assets;
 using SharpGL.WPF;
 
 using DalbeDex.Core.Luas;
 using DalbeDex.Platforms;
 
-using HelixToolkit.Wpf;
 using NLua;
 
 namespace DalbeDex.UI.Controls.Charts

@@ -1,4 +1,6 @@
 namespace DalbeDex.UI.Controls.Charts {
+    using SharpGL;
+    using SharpGL.Enumerations;
     using DalbeDex.Core.Luas;
     using System;
     using System.Collections.Generic;
@@ -151,6 +153,33 @@ namespace DalbeDex.UI.Controls.Charts {
         #endregion
 
         #region drawing
+
+        public DrawingStat Draw(OpenGL gl) {
+            // Skips drawing until Resize has given a non-empty size.
+            if (_screen.Width <= 0 || _screen.Heigth <= 0)
+                return null;
+
+            var lines = this.GetVisibleLines();
+            foreach (var line in lines) {
+                var ps = line.GetPoints(_word, _screen);
+
+                gl.LoadIdentity();
+                // Flips Y and moves the origin so pixel coordinates scaled by 2 fall into OpenGL's
+                // -1..1 clip space.
+                gl.Scale(1.0f, -1.0f, 1.0f);
+                gl.Translate(-1.0f, -1.0f, 0.0f);
+                gl.Begin(BeginMode.LineStrip);
+                gl.Color(line.Color.Value.R, line.Color.Value.G, line.Color.Value.B, line.Color.Value.A);
+                foreach (var p in ps) {
+                    // Pixel X of 0..Width maps to 0..2, then the translate above shifts it to
+                    // -1..1.
+                    gl.Vertex((p.X / _screen.Width) * 2, (p.Y / _screen.Heigth) * 2);
+                }
+                gl.End();
+            }
+
+            return null;
+        }
 
         public DrawingStat Draw(DrawingContext dc) {
             var stat = new DrawingStat();
