@@ -85,6 +85,8 @@ namespace DalbeDex.Tests.Launcher
         public void RefusesToRunUnderAnotherName()
         {
             MakeBuildZip(Path.Combine(_launcherDir, "Build.zip"), "1");
+            // The real launcher lies beside the renamed copy, so only the name rule can refuse.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DalbeDex.Launcher.exe"), Path.Combine(_launcherDir, "DalbeDex.Launcher.exe"));
 
             var output = RunLauncher("Setup.exe");
 
