@@ -62,12 +62,12 @@ namespace DalbeDex.Core.DataContexts.Objects.Search
 
         private async Task Search(string query)
         {
-            query = query?.Trim() ?? string.Empty;
+            var text = query?.Trim() ?? string.Empty;
             Error = null;
             
             Clear();
 
-            if (query.IsNullOrEmpty())
+            if (text.IsNullOrEmpty())
             {
                 Loading = false;
                 return;
@@ -84,7 +84,7 @@ namespace DalbeDex.Core.DataContexts.Objects.Search
             {
                 Loading = true;
 
-                var devices = await ServerConnection.Instance.Devices.SearchDevices(query);
+                var devices = await ServerConnection.Instance.Devices.SearchDevices(text);
                 if (devices.IsNullOrEmtpy() || query != Query)
                 {
                     return;
