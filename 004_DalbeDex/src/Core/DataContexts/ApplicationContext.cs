@@ -117,13 +117,16 @@ namespace DalbeDex.Core.DataContexts
         }
 
         /// <summary>
-        /// Signs out: the next start shows the sign-in.
+        /// Signs out: the session cookie is dropped, and the next start shows the sign-in.
         /// </summary>
         public void Login()
         {
             var user = FindUser(User.Login);
             if (user != null)
+            {
                 user.SavePassword = false;
+                user.Cookie = null;
+            }
             Save();
         }
 
