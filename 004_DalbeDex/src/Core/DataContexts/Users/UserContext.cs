@@ -74,15 +74,15 @@ namespace DalbeDex.Core.DataContexts.Users
         }
 
         /// <summary>
-        /// Saves the profile on the server when online, then here. An empty password keeps the
-        /// old one.
+        /// Saves a signed-in user's profile on the server when online, then here. An empty
+        /// password keeps the old one.
         /// </summary>
         public async Task SaveProfile(string password)
         {
             if (password.IsNullOrEmpty())
                 password = null;
 
-            if (Application.IsOnline == true)
+            if (Application.IsOnline == true && IsRegistered)
                 await ServerConnection.Instance.Users.SetSettings(_localeID, _measurementID, password);
 
             if (password != null)
