@@ -232,7 +232,7 @@ namespace DalbeDex.Core.DataContexts.Users
                                 FirstOrDefault(s => s.ID == deviceContext.ID);
                             if (searchDevice != null) searchDevice.IsInstalled = false;
 
-                            if (_data.Developers.Count == 0) Selection.Current = null;
+                            if (_data.Developers.Count == 0 || Selection.Current?.ID == deviceContext.ID) Selection.Current = null;
                         });
 
                         DataManager.Stat.DeviceRemove(deviceContext.ID, device?.Lua?.ID);
