@@ -50,6 +50,7 @@ namespace DalbeDex.Core.DataContexts.Users
                     {
                         infoType.Infos.ForEach(info =>
                         {
+                            if (info.File != null) result.Add(info.File);
                             if (!info.Locales.IsNullOrEmtpy())
                             {
                                 info.Locales.ForEach(locale =>
