@@ -98,6 +98,11 @@ namespace DalbeDex.Core.Services {
         }
 
         // ---
+        public string Address {
+            get { return _config.Host + "/" + _config.Base; }
+        }
+
+        // ---
         public async Task<T> GetItem<T>( string path, Action<T> handler = null ) {
             return await Send<T,Dto>( HttpMethod.Get, path, null, handler );
         }
@@ -256,7 +261,7 @@ namespace DalbeDex.Core.Services {
                 // The base address is Host + "/" + Base, so relative paths from callers resolve
                 // under Base.
                 _client = new HttpClient( _handler ) {
-                    BaseAddress = new Uri( _config.Host + "/" + _config.Base )
+                    BaseAddress = new Uri( Address )
                 };
             }
 
