@@ -14,6 +14,8 @@ namespace DalbeDex.UI.FennelinCanvas
         public FennelinCanvasControl()
         {
             InitializeComponent();
+            // The upper grid lies over the root grid: its empty area lets the mouse through.
+            grid2.Content.Background = null;
 
             Unloaded += new RoutedEventHandler(FennelinCanvasControl_Unloaded);
         }
