@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using NLua;
 using DalbeDex.Core.Modules._Experemental.Blocks;
@@ -23,6 +25,7 @@ using DalbeDex.Core.Modules._Experemental.Streams.Objects;
 using DalbeDex.Core.Modules._Experemental.Threads;
 using DalbeDex.Core.Modules._Experemental.UI;
 using DalbeDex.Core.Platforms;
+using DalbeDex.Threading;
 using Xunit;
 
 namespace DalbeDex.Tests.Core
@@ -56,7 +59,7 @@ namespace DalbeDex.Tests.Core
         public SPStreamModule Stream { get; }
         public SPFennelinModule Fennelin { get; }
 
-        public DalbeDex.Platforms.Platform Platform => null;
+        public DalbeDex.Platforms.Platform Platform { get; set; }
         public SP_Hash Objects => _objects;
         public SP_Type SPTypeType => null;
         public SPModule SPModule { get; }
@@ -113,6 +116,24 @@ namespace DalbeDex.Tests.Core
             return (T)Objects[handle];
         }
 
+        /// <summary>
+        /// A platform whose Lua state runs on the calling thread, so values reach the test as a
+        /// script gets them. Its constructor builds the WPF canvas objects, which do not load
+        /// under Mono.
+        /// </summary>
+        public static DalbeDex.Platforms.Platform LuaPlatform()
+        {
+            void Set(object target, string name, object value) =>
+                target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+            var platform = (DalbeDex.Platforms.Platform)FormatterServices.GetUninitializedObject(typeof(DalbeDex.Platforms.Platform));
+            var queue = new LuaThreadQueue(platform);
+            Set(queue, "_lua", new Lua());
+            Set(queue, "_thread", System.Threading.Thread.CurrentThread);
+            Set(queue, "_valid", true);
+            Set(platform, "_lua", queue);
+            return platform;
+        }
+
         public static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -143,6 +164,10 @@ namespace DalbeDex.Tests.Core
             Assert.Equal(4660, Convert.ToInt32(_sp.SPBlockModule.Read(block, new SPBlockReadArgs { Offset = 2, Type = _sp.SPModule.SPUint16Type })));
             Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 0x34, 0x12, 0 }, target.Buffer);
             Assert.Equal(2, _sp.Events(SPBlockModule.ON_WRITE).Length);
+
+            _sp.Platform = ModulesWithoutUI.LuaPlatform();
+            var bytes = (LuaTable)_sp.SPBlockModule.Read(target, new SPBlockReadArgs { Offset = 5, Size = 2 });
+            Assert.Equal(new[] { 0x34L, 0x12L }, new[] { bytes[1], bytes[2] }.Select(Convert.ToInt64));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using DalbeDex.Core.Luas;
 using DalbeDex.Core.Modules._Experemental.Blocks.Args;
 using DalbeDex.Core.Modules._Experemental.Blocks.Objects;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+using DalbeDex.Core.Modules._Experemental.Common.Objects;
 using DalbeDex.Core.Modules._Experemental.Common.Types;
 using DalbeDex.Core.Modules._Experemental.Errors;
 using DalbeDex.Core.Modules._Experemental.Events;
@@ -48,7 +49,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks
         }
 
         /// <summary>
-        /// Reads Size values of Type from Offset: one value for Size 1, else an array. Mask, Koef,
+        /// Reads Size values of Type from Offset: one value for Size 1, else a table. Mask, Koef,
         /// Round, StartBit and EndBit go to the value type.
         /// </summary>
         [PlatformFunction(54, Type = PlatformFunctionType.ObjProp)]
@@ -62,7 +63,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks
             var type = GetValType(args.Type);
             var size = args.Size ?? 1;
             var data = obj.Read(args.Offset ?? 0, size * type.ByteCount, args.Callback);
-            return type.FromBytes(data, size, args.Mask, args.Koef, args.Round, args.StartBit, args.EndBit);
+            return SPObject.ToLua(Factory, type.FromBytes(data, size, args.Mask, args.Koef, args.Round, args.StartBit, args.EndBit));
         }
 
         /// <summary>
