@@ -16,7 +16,7 @@ local relays = FENNELIN_RegionAdd(connection, { number = 0, offset = 0, length =
 local program = FENNELIN_RegionAdd(connection, { number = 1, offset = 0, length = 64, byteOrder16 = { 1, 0 }, byteOrder32 = { 3, 2, 1, 0 } })
 
 for i = 0, 3 do
-  UI_CheckBoxCreate(panel, { text = "Relay " .. (i + 1), valueChanged = function(handle, on)
+  UI_PropertyCheckBoxCreate(panel, { label = "Relay " .. (i + 1), valueChanged = function(handle, on)
     FENNELIN_WriteInt8(relays, i, on and 1 or 0)
     FENNELIN_DeviceUpdate(relays, i, 1, function(err)
       if err ~= nil then CORE_Log(err) end
