@@ -74,10 +74,6 @@ namespace DalbeDex.Reflection
         }
 
         /// <summary>
-        /// Public members are always included; the flags passed in are added to Public and
-        /// FlattenHierarchy. Only members that carry T are returned.
-        /// </summary>
-        /// <summary>
         /// The underlying type of a Nullable type, else null.
         /// </summary>
         public static Type GetNullableType(this Type type)
@@ -85,6 +81,10 @@ namespace DalbeDex.Reflection
             return Nullable.GetUnderlyingType(type);
         }
 
+        /// <summary>
+        /// Public members are always included; the flags passed in are added to Public and
+        /// FlattenHierarchy. Only members that carry T are returned.
+        /// </summary>
         public static MemberInfo[] GetMembersByAttr<T>(this Type type, BindingFlags flags) where T : Attribute
         {
             return type.GetMembers(BindingFlags.Public | BindingFlags.FlattenHierarchy | flags).Where(m => m.GetAttribute<T>() != null).ToArray();

@@ -161,8 +161,6 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 Element.Padding = new Thickness(padding.Value);
             }
 
-            // Each update that carries a click function adds one more handler, so updating twice
-            // with "click" runs the function twice per click.
             LuaFunction click = settings.GetFunc("click");
             if (click != null)
             {

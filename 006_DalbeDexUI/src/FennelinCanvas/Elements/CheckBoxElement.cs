@@ -57,8 +57,6 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 Element.Padding = new Thickness(padding.Value);
             }
 
-            // Each update that carries valueChanged adds another pair of handlers without removing
-            // earlier ones, so repeated updates make the callback run more than once.
             var valueChanged = LuaWrapperHelper.GetFunc(settings, FennelinLua.ValueChanged);
             if (valueChanged != null)
             {
