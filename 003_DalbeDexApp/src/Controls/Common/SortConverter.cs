@@ -28,7 +28,10 @@ namespace DalbeDex.App.Controls.Common
         {
             // A new view is made on each update, so this sort does not change other views of the
             // same list. A value that is not an IList becomes null here.
-            var collectionView = new ListCollectionView(value as IList);
+            var list = value as IList;
+            if (list == null)
+                return null;
+            var collectionView = new ListCollectionView(list);
             // The parameter names the property to sort by, and sorting is always ascending. For
             // example, a parameter of Name orders items by Name, A to Z. A null parameter throws.
             var sortDescription = new SortDescription(parameter.ToString(), ListSortDirection.Ascending);
