@@ -82,8 +82,8 @@ namespace DalbeDex.App.Forms
                     if (this.Result)
                     {
                         await this.User.Application.Ping();
-                        var password = this.tbPassword.Password;
-                        var confirm = this.tbPasswordConfirm.Password;
+                        var password = this.Dispatcher.Invoke(() => this.tbPassword.Password);
+                        var confirm = this.Dispatcher.Invoke(() => this.tbPasswordConfirm.Password);
                         // A null IsOnline counts as offline. Offline with a new password, both
                         // boxes are cleared and the window stays open. Offline with no password,
                         // the save still goes ahead.
@@ -98,7 +98,7 @@ namespace DalbeDex.App.Forms
                         // password string.
                         if (password == confirm)
                         {
-                            await this.User.SaveProfile(this.tbPassword.Password);
+                            await this.User.SaveProfile(password);
                         }
                         else
                         {
