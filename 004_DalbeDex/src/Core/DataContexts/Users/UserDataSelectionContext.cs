@@ -222,7 +222,10 @@ namespace DalbeDex.Core.DataContexts.Users
                         this.Current = CreateCurrent(value);
                 }
                 if (_search != null)
+                {
+                    _search.PropertyChanged -= Search_PropertyChanged;
                     _search.PropertyChanged += Search_PropertyChanged;
+                }
             }
         }
     }
