@@ -22,8 +22,9 @@ namespace DalbeDex.Tests.Core
                 new ModuleWrapper(new SPFSModule(null, new ModulesWithoutUI())).Register(lua);
 
                 var results = lua.DoString(
+                    "local packet = { 1, 171 } packet.self = packet " +
                     "return CORE_RESULT_ERROR, SP_FS_LUA, CORE_ToHex({ 1, 171, 255 }), CORE_GetBits(0xF0, 4, 7), " +
-                    "CORE_Int32ToStr(42), CORE_Int32ToStr(7, '000'), CORE_StrToInt32('1 024'), SP_FS_Path_Combine('Lua', 'ui', 'index.lua')");
+                    "CORE_Int32ToStr(42), CORE_Int32ToStr(7, '000'), CORE_StrToInt32('1 024'), SP_FS_Path_Combine('Lua', 'ui', 'index.lua'), CORE_ToHex(packet)");
 
                 Assert.Equal(1L, Convert.ToInt64(results[0]));
                 Assert.Equal("/Lua", results[1]);
@@ -33,6 +34,7 @@ namespace DalbeDex.Tests.Core
                 Assert.Equal("007", results[5]);
                 Assert.Equal(1024L, Convert.ToInt64(results[6]));
                 Assert.Equal(System.IO.Path.Combine("Lua", "ui", "index.lua"), results[7]);
+                Assert.Equal("01AB", results[8]);
             }
         }
     }

@@ -26,6 +26,11 @@ namespace DalbeDex.Core.Luas
 
 		public void FromLua(LuaTable table)
 		{
+			FromLua(table, new List<KeyValuePair<LuaTable, LuaTableWrapper>>());
+		}
+
+		private void FromLua(LuaTable table, List<KeyValuePair<LuaTable, LuaTableWrapper>> visited)
+		{
 			// Clears first, so a reload replaces all keys. A null table leaves the wrapper empty.
 			_values.Clear();
 			if (table == null)
@@ -33,13 +38,15 @@ namespace DalbeDex.Core.Luas
 				return;
 			}
 
+			visited.Add(new KeyValuePair<LuaTable, LuaTableWrapper>(table, this));
+
 			foreach (object key in table.Keys)
 			{
 				object value = table[key];
 
 				if (value is LuaTable luaTable)
 				{
-					_values[key] = new LuaTableWrapper(luaTable);
+					_values[key] = FindOrWrap(luaTable, visited);
 				}
 				else
 				{
@@ -48,17 +55,38 @@ namespace DalbeDex.Core.Luas
 			}
 		}
 
+		private static LuaTableWrapper FindOrWrap(LuaTable luaTable, List<KeyValuePair<LuaTable, LuaTableWrapper>> visited)
+		{
+			foreach (KeyValuePair<LuaTable, LuaTableWrapper> pair in visited)
+			{
+				if (pair.Key.Equals(luaTable))
+				{
+					return pair.Value;
+				}
+			}
+
+			LuaTableWrapper wrapper = new LuaTableWrapper();
+			wrapper.FromLua(luaTable, visited);
+			return wrapper;
+		}
+
 		public LuaTable ToLua(SP_Factory factory)
+		{
+			return ToLua(factory, new Dictionary<LuaTableWrapper, LuaTable>());
+		}
+
+		private LuaTable ToLua(SP_Factory factory, Dictionary<LuaTableWrapper, LuaTable> built)
 		{
 			// Builds a new Lua table on every call, recursing into nested wrappers.
 			LuaTable table = factory.Platform.NewTable();
+			built[this] = table;
 			foreach (object key in _values.Keys)
 			{
 				object value = _values[key];
 
 				if (value is LuaTableWrapper tableWrapper)
 				{
-					table[key] = tableWrapper.ToLua(factory);
+					table[key] = built.TryGetValue(tableWrapper, out LuaTable existing) ? existing : tableWrapper.ToLua(factory, built);
 				}
 				else
 				{
