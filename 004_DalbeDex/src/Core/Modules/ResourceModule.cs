@@ -41,7 +41,7 @@ namespace DalbeDex.Core.Modules
         public string GetString(string path)
         {
             if (_root != null)
-                return _root.SelectToken(path).Value<string>();
+                return _root.SelectToken(path)?.Value<string>() ?? String.Empty;
             else
                 return String.Empty;
         }
