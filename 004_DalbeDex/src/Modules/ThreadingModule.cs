@@ -122,7 +122,7 @@ namespace DalbeDex.Modules
             {
                 Platform.AddFunction(function);
                 timer?.Dispose();
-            }, null, delay, delay);
+            }, null, delay, System.Threading.Timeout.Infinite);
         }
     }
 }

@@ -92,15 +92,14 @@ namespace DalbeDex.Core.Modules
             // the null check covers a tick that arrives before the assignment completes.
             System.Threading.Timer timer = null;
 
-            // Period equals delay, so if the function runs longer than the delay a second tick can
-            // start before the first disposes the timer. No handle is kept, so the timeout cannot
-            // be cancelled.
+            // The timer has no period, so it fires a single tick. No handle is kept, so the timeout
+            // cannot be cancelled.
             timer = new System.Threading.Timer(state =>
             {
                 Platform.RunFunction(function);
 
                 if (timer != null) timer.Dispose();
-            }, null, delay, delay);
+            }, null, delay, System.Threading.Timeout.Infinite);
         }
 
         private class ThreadingTask : IDisposable
