@@ -206,6 +206,12 @@ namespace DalbeDex.Tests.Core
             ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PUSH).Length == 1);
             Assert.Equal(0, _sp.Events(SPCacheModule.ON_PUSH)[0]);
             Assert.Equal(new byte[] { 1, 9, 3, 4 }, block.Buffer);
+
+            var view = _sp.Create<SP_BLOCK_REF>(_sp.SPBlockModule.SPBlockRefType, "Block", block, "Offset", 2L, "Size", 2L);
+            var viewCache = _sp.Create<SP_BLOCK_CACHE>(_sp.SPBlockModule.SPBlockCacheType, "Block", view);
+            _sp.Cache.Pull(viewCache);
+            ModulesWithoutUI.WaitFor(() => _sp.Events(SPCacheModule.ON_PULL).Length == 2);
+            Assert.Equal(new byte[] { 3, 4 }, viewCache.Read(0, 2, null));
         }
 
         [Fact]

@@ -26,12 +26,12 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 		#region Core
 		public override byte Get(int index)
 		{
-			return _block.Value.Get(index);
+			return _block.Value.Get((HasPeriod ? GetIndex(index) : index) + Offset);
 		}
 
 		public override void Set(int index, byte value)
 		{
-			_block.Value.Set(index, value);
+			_block.Value.Set((HasPeriod ? GetIndex(index) : index) + Offset, value);
 		}
 		#endregion
 
