@@ -35,7 +35,9 @@ namespace DalbeDex.Core.Modules._Experemental.Common {
         /// </summary>
         public IEnumerable<TObj> Get<TObj>() where TObj : class, SP_Object {
             var result = new List<TObj>();
-            foreach(var kv in _items) { if(typeof(TObj).IsAssignableFrom(kv.Value.GetType())) result.Add(kv.Value as TObj); }
+            lock(_syncRoot) {
+                foreach(var kv in _items) { if(typeof(TObj).IsAssignableFrom(kv.Value.GetType())) result.Add(kv.Value as TObj); }
+            }
             return result;
         }
 
@@ -48,10 +50,10 @@ namespace DalbeDex.Core.Modules._Experemental.Common {
         }
 
         /// <summary>
-        /// The getter takes no lock, unlike the setter.
+        /// The getter takes the same lock as the setter.
         /// </summary>
         public T this[int hndl] {
-            get { return _items.ContainsKey(hndl) ? _items[hndl] : null; }
+            get { lock(_syncRoot) { return _items.ContainsKey(hndl) ? _items[hndl] : null; } }
             // Assigning null removes and disposes the item; assigning an object adds it.
             set {
                 lock(_syncRoot) {
