@@ -202,6 +202,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects
         {
             base.Dispose();
             CloseFile();
+            StopWatch();
         }
 
         public SP_ObjectProperty<int> Mode => _mode;
