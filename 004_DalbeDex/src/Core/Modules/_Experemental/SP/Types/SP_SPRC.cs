@@ -40,9 +40,9 @@ namespace DalbeDex.Core.Modules._Experemental.SP.Types
 
         protected override void ToBytesInternal(byte[] data, double value)
         {
-            // The short cast keeps only the low 16 bits of the scaled value, so negative inputs
+            // Only the low 16 bits of the scaled value are stored, so negative inputs
             // come back as large positives when read.
-            var result = (short)System.Math.Round(value * 100);
+            var result = (int)System.Math.Round(value * 100);
             data[0] = unchecked((byte)result);
             data[1] = unchecked((byte)(result >> 8));
         }
