@@ -39,15 +39,17 @@ namespace DalbeDex.Core.Modules._Experemental.Streams.Objects
             try
             {
                 // The callback gets null on success and the exception on failure. Because of this,
-                // Run only throws if the callback itself throws.
+                // Run only throws if there is no callback or the callback itself throws.
                 RunInternal(Owner, _args);
                 Callback?.Invoke(null);
             }
             catch (Exception e)
             {
-                // The exception does not reach the worker thread's own handler, so a task with no
-                // callback fails without any log entry.
-                Callback?.Invoke(e);
+                // A task with no callback rethrows, so the exception reaches the worker thread's
+                // own handler and is logged there.
+                if (Callback == null)
+                    throw;
+                Callback(e);
             }
         }
 

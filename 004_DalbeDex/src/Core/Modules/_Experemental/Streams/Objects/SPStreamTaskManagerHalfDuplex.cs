@@ -107,8 +107,8 @@ namespace DalbeDex.Core.Modules._Experemental.Streams.Objects
                 {
                     try
                     {
-                        // Run reports task errors through the callback, so this catch only sees
-                        // exceptions thrown by the callback itself.
+                        // Run reports task errors through the callback, so this catch sees
+                        // exceptions thrown by the callback itself or by a task without one.
                         task.Run();
                     }
                     catch (Exception ex)
