@@ -42,6 +42,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Borders
 
           _scroll.ScrollChanged += Scroll_ScrollChanged;
 
+          Child = null;
           _scroll.Content = Content;
           _scroll.VerticalAlignment = VerticalAlignment.Stretch;
           _scroll.HorizontalAlignment = HorizontalAlignment.Stretch;
