@@ -76,9 +76,9 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
             // Clamping runs after the move, so a drag past the edge stops at the edge and does not
             // bounce back.
             if (_word.X < 0) _word.X = 0;
-            if (b.Width - _word.X < 1) _word.X = b.Width - 1;
+            if (!b.IsEmpty && b.Width - _word.X < 1) _word.X = b.Width - 1;
             if (_word.Y < 0) _word.Y = 0;
-            if (b.Height - _word.Y < 1) _word.Y = b.Height - 1;
+            if (!b.IsEmpty && b.Height - _word.Y < 1) _word.Y = b.Height - 1;
 
             OnRedraw();
         }
@@ -139,9 +139,9 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
             if (_word.Sy < 1) _word.Sy = 1;
             if (_word.X < 0) _word.X = 0;
             var b = GetBounds();
-            if (b.Width - _word.X < 1) _word.X = b.Width - 1;
+            if (!b.IsEmpty && b.Width - _word.X < 1) _word.X = b.Width - 1;
             if (_word.Y < 0) _word.Y = 0;
-            if (b.Height - _word.Y < 1) _word.Y = b.Height - 1;
+            if (!b.IsEmpty && b.Height - _word.Y < 1) _word.Y = b.Height - 1;
 
 
             OnRedraw();
@@ -344,7 +344,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
         /// <summary>
         /// This is the union of the bounds of the visible lines in world coordinates. With none
         /// visible it is Rect.Empty, whose Width and Height are negative infinity, so the pan
-        /// clamps push X and Y to negative infinity.
+        /// and zoom clamps skip their upper limits.
         /// </summary>
         public Rect GetBounds()
         {
