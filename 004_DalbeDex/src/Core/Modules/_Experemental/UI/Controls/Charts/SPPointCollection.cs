@@ -208,6 +208,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
             }
 
             _points.Insert(ic, new Point(x, y));
+            _compressed.Clear();
 
             // With a point cap, the oldest or smallest X points are trimmed from the front. The X
             // range is reread from the ends, while the Y range only widens and never shrinks after
@@ -222,12 +223,12 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                 _min.X = _points[0].X;
                 _max.X = _points[_points.Count - 1].X;
 
-                if (_min.Y > y)
+                if (_points.Count == 1 || _min.Y > y)
                 {
                     _min.Y = y;
                 }
 
-                if (_max.Y < y)
+                if (_points.Count == 1 || _max.Y < y)
                 {
                     _max.Y = y;
                 }
