@@ -120,7 +120,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Counters
         private void UpdateValue()
         {
             // A null value blanks every digit and turns the dot off; any number turns the dot on.
-            if (_value == null)
+            if (_value == null || double.IsNaN(_value.Value) || double.IsInfinity(_value.Value))
             {
                 if (_dot != null)
                 {
@@ -139,7 +139,12 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Counters
                 // culture's decimal separator, and the split uses only its first character, so
                 // parts holds the integer text and, when present, the fraction text.
                 char decSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
-                string[] parts = _value.Value.ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace(",", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Split(decSeparator);
+                string text = _value.Value.ToString();
+                if (text.IndexOfAny(new[] { 'E', 'e' }) >= 0)
+                {
+                    text = _value.Value.ToString("0.#" + new string('#', _fractionalDigits.Count));
+                }
+                string[] parts = text.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace(",", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Split(decSeparator);
                 string intValue = parts[0];
                 // Integer text shorter than the digit count is left-padded with '-', which becomes
                 // a blank (null) digit below. Longer text keeps only its rightmost digits. With
