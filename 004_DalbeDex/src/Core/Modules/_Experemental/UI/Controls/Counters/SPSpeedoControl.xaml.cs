@@ -98,7 +98,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Counters
             // 0..100 and value 50 the end angle is -150 + 50*300/100 = 0.
             double full_range = arcFull.EndAngle - arcFull.StartAngle;
             double orig_range = _maxValue - _minValue;
-            _arcValue = arcFull.StartAngle + ((_value * full_range) / orig_range);
+            _arcValue = arcFull.StartAngle + (((_value - _minValue) * full_range) / orig_range);
             if (_arcValue == -150.0)
             {
                 _arcValue = -149.99;
