@@ -95,7 +95,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Labels
         }
 
         /// <summary>
-        /// Changing the format re-renders the current Value; with a null Value the text is cleared.
+        /// Changing the format re-renders the current Value; with a null Value the text is kept.
         /// </summary>
         public string ValueFormat
         {
@@ -103,7 +103,8 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Labels
             set
             {
                 _valueFormat = value;
-                UpdateText();
+                if (_value != null)
+                    UpdateText();
             }
         }
 
