@@ -189,7 +189,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Properties
 		/// </summary>
 		private void UpdateSlider()
 		{
-			object step = textbox.Validator.Step;
+			object step = textbox.Validator?.Step;
 			if(step is double stepDouble == true)
 			{
 				slider.Visibility = Visibility.Visible;
