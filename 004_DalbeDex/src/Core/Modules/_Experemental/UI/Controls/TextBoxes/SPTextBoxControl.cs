@@ -48,7 +48,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.TextBoxes
                 _validator.Validate(value);
 
                 //check for required changing
-                if (_value != value)
+                if (!object.Equals(_value, value))
                 {
                     _value = value;
                     Content.Text = _validator.ValueToString(value);
