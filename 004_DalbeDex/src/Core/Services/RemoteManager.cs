@@ -127,8 +127,8 @@ namespace DalbeDex.Core.Services
         }
 
         /// <summary>
-        /// Version 1 file download; the status code is not checked, so an error body is written to
-        /// fileName as if it were the file.
+        /// Version 1 file download; a non-success status throws with the reason phrase and never
+        /// creates or truncates fileName.
         /// </summary>
         public async Task GetFileV1(String fileName, String id)
         {
@@ -136,7 +136,10 @@ namespace DalbeDex.Core.Services
 
             using (var request = new HttpRequestMessage(HttpMethod.Get, _host + BASE_URL_V1 + "files/" + id))
             {
-                using (var contentStream = await (await client.SendAsync(request)).Content.ReadAsStreamAsync())
+                var file = await client.SendAsync(request);
+                if (!file.IsSuccessStatusCode)
+                    throw new Exception(file.ReasonPhrase);
+                using (var contentStream = await file.Content.ReadAsStreamAsync())
                 using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, LargeBufferSize, true))
                 {
                     await contentStream.CopyToAsync(stream);
