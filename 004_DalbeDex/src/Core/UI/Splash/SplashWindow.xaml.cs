@@ -63,10 +63,11 @@ namespace DalbeDex.Core.UI.Splash
                 }
                 catch (Exception ex)
                 {
-                    // On failure the window stays open, because Closing is cancelled until
-                    // EndAction runs.
+                    // On failure the error is reported and EndAction still runs, so the
+                    // window can close.
                     logger.Error(ex);
                     DalbeDex.App.UITools.Error(ex);
+                    EndAction();
                 }
             }
         }
