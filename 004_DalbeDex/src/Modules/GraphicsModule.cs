@@ -48,6 +48,14 @@ namespace DalbeDex.Modules
 
             public GraphicsElement(Bitmap bitmap)
             {
+                if ((bitmap.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0)
+                {
+                    var converted = new Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    using (var g = Graphics.FromImage(converted))
+                        g.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
+                    bitmap.Dispose();
+                    bitmap = converted;
+                }
                 _bitmap = bitmap;
                 _graphics = Graphics.FromImage(bitmap);
             }
@@ -310,9 +318,13 @@ namespace DalbeDex.Modules
                 var imageBufferLength = bitmapData.Stride;
                 var imageHeight = element.Bitmap.Height;
 
-                var length = Math.Min(b.Length, imageBufferLength * imageHeight);
+                var rowLength = element.Bitmap.Width * format;
 
-                Marshal.Copy(b, 0, bitmapData.Scan0, length);
+                for (var y = 0; y < imageHeight && y * rowLength < b.Length; y++)
+                {
+                    var count = Math.Min(rowLength, b.Length - y * rowLength);
+                    Marshal.Copy(b, y * rowLength, IntPtr.Add(bitmapData.Scan0, y * imageBufferLength), count);
+                }
             }
             finally
             {
@@ -329,7 +341,9 @@ namespace DalbeDex.Modules
 
         private bool ValidateAccess(string path)
         {
-            if (!path.ToLower().StartsWith(Platform.Context.Folder.UserData.GetPath().ToLower()))
+            var fullPath = System.IO.Path.GetFullPath(path);
+            var root = System.IO.Path.GetFullPath(Platform.Context.Folder.UserData.GetPath());
+            if (!fullPath.ToLower().StartsWith(root.ToLower()))
                 return false;
             return true;
         }
