@@ -229,7 +229,18 @@ namespace DalbeDex.Providers.Fennelin.Devices
                     }
                     catch (Exception e)
                     {
-                        Console.WriteLine(e);
+                        try
+                        {
+                            // Leftover bytes from a failed exchange are dropped so the next
+                            // attempt does not read them as its reply.
+                            _serialPort.DiscardInBuffer();
+                            _serialPort.DiscardOutBuffer();
+                            Console.WriteLine(e);
+                        }
+                        catch (Exception d)
+                        {
+                            Console.WriteLine("discard error", d);
+                        }
                     }
                 }
             }
@@ -417,14 +428,23 @@ namespace DalbeDex.Providers.Fennelin.Devices
             // The port opens lazily on first use and is reused after that, until Close clears it.
             if (_serialPort == null)
             {
-                _serialPort = new SerialPort
+                var port = new SerialPort
                 {
                     PortName = Port,
                     BaudRate = BaudRate,
                     DataBits = DEFAULT_DATA_BITS,
                     Parity = Parity.None
                 };
-                _serialPort.Open();
+                try
+                {
+                    port.Open();
+                }
+                catch
+                {
+                    port.Dispose();
+                    throw;
+                }
+                _serialPort = port;
             }
         }
     }
