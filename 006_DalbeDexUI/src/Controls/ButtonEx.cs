@@ -58,7 +58,7 @@ namespace DalbeDex.UI.Controls
                 {
                     // A brush that is not a solid colour cannot be faded this way, so a copy of it
                     // is used for hover.
-                    _backgroundHover = Background.Clone();
+                    _backgroundHover = Background != null ? Background.Clone() : null;
                 }
             }
         }
