@@ -358,11 +358,11 @@ namespace DalbeDex.UI.Controls.Charts
                         var rect = new Rect(xxx, yyy);
                         // Boxes smaller than 25 px on either side are ignored, so a slight slip
                         // while clicking does not zoom. For example, a 100x50 box on a 500x300
-                        // control gives zoomX 5 and zoomY 6.
+                        // plot area gives zoomX 5 and zoomY 6.
                         if (rect.Width >= 25 && rect.Height >= 25)
                         {
-                            var zoomX = ActualWidth / rect.Width;
-                            var zoomY = ActualHeight / rect.Height;
+                            var zoomX = container.ActualWidth / rect.Width;
+                            var zoomY = container.ActualHeight / rect.Height;
 
                             _screen.Scale(zoomX, zoomY, rect.Location, false);
                             // After scaling, the box's top-left corner is moved to the origin so

@@ -332,12 +332,12 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                     {
                         Rect rect = new Rect(pos1, pos2);
                         // Rectangles under 25 pixels on either side are ignored as accidental
-                        // drags. For example, a 100 by 50 box on a 600 by 400 chart scales by 6
+                        // drags. For example, a 100 by 50 box on a 600 by 400 plot area scales by 6
                         // and 8.
                         if (rect.Width >= 25.0 && rect.Height >= 25.0)
                         {
-                            double xScale = ActualWidth / rect.Width;
-                            double yScale = ActualHeight / rect.Height;
+                            double xScale = container.ActualWidth / rect.Width;
+                            double yScale = container.ActualHeight / rect.Height;
                             _screen.Scale(xScale, yScale, rect.Location, false);
                             // Moves the selection's top left corner to the origin so the zoomed
                             // area fills the view.
