@@ -78,12 +78,12 @@ namespace DalbeDex.UI.Controls.Charts {
             var bounds = this.GetBounds();
             if (_word.X < 0)
                 _word.X = 0;
-            if (bounds.Width - _word.X < 1)
+            if (!bounds.IsEmpty && bounds.Width - _word.X < 1)
                 _word.X = bounds.Width - 1;
 
             if (_word.Y < 0)
                 _word.Y = 0;
-            if (bounds.Height - _word.Y < 1)
+            if (!bounds.IsEmpty && bounds.Height - _word.Y < 1)
                 _word.Y = bounds.Height - 1;
 
             this.OnRedraw();
@@ -139,12 +139,12 @@ namespace DalbeDex.UI.Controls.Charts {
             if (_word.X < 0)
                 _word.X = 0;
             var bounds = this.GetBounds();
-            if (bounds.Width - _word.X < 1)
+            if (!bounds.IsEmpty && bounds.Width - _word.X < 1)
                 _word.X = bounds.Width - 1;
 
             if (_word.Y < 0)
                 _word.Y = 0;
-            if (bounds.Height - _word.Y < 1)
+            if (!bounds.IsEmpty && bounds.Height - _word.Y < 1)
                 _word.Y = bounds.Height - 1;
 
             this.OnRedraw();
