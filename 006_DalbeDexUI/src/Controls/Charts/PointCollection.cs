@@ -44,7 +44,9 @@ namespace DalbeDex.UI.Controls.Charts {
                 }
             }
 
+            bool isFirst = _points.Count == 0;
             _points.Insert(index, new Point(x, y));
+            _compressed.Clear();
 
             // With a cap, the oldest lowest-X points are dropped first; the X range follows the
             // remaining ends, but the Y range only grows and keeps values from dropped points.
@@ -53,9 +55,9 @@ namespace DalbeDex.UI.Controls.Charts {
                     _points.RemoveAt(0);
                 _min.X = _points[0].X;
                 _max.X = _points[_points.Count - 1].X;
-                if (_min.Y > y)
+                if (isFirst || _min.Y > y)
                     _min.Y = y;
-                if (_max.Y < y)
+                if (isFirst || _max.Y < y)
                     _max.Y = y;
             }
             else {
