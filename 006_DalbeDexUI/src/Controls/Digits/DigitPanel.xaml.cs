@@ -96,7 +96,7 @@ namespace DalbeDex.UI.Controls.Digits
         /// </summary>
         private void UpdateValue()
         {
-            if (_value == null)
+            if (_value == null || double.IsNaN(_value.Value) || double.IsInfinity(_value.Value))
             {
                 // With no value, the dot is drawn in the off colour. It keeps its place but reads
                 // as unlit.
@@ -111,7 +111,7 @@ namespace DalbeDex.UI.Controls.Digits
                 // to the culture's decimal separator, and the string is split on its first
                 // character. parts[0] holds the integer digits and parts[1], if present, the
                 // fractional ones. A whole number such as 7 has no separator and yields one part.
-                string[] parts = _value.ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace(",", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Split(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
+                string[] parts = _value.Value.ToString("0." + new string('#', 324)).Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace(",", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Split(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
                 string integerPart = parts[0];
                 // A short integer part is padded on the left with '-' markers, which become blank
                 // digits. A long one keeps only its rightmost digits. With 3 integer digits, 7.25
