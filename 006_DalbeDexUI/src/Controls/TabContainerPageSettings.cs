@@ -119,7 +119,7 @@ namespace DalbeDex.UI.Controls
 		public void OnResourceChanged(ButtonEx button, PlatformModule module)
 		{
 			var vv = TextPath;
-			if (vv != null)
+			if (Text == null && vv != null)
 				button.Text = module.Platform.Resources.GetString(vv);
 		}
 
