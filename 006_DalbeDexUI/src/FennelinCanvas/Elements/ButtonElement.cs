@@ -58,6 +58,7 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             string text = settings.GetString("text");
             if (text != null)
             {
+                _textPath = null;
                 Element.Text = text;
             }
             else
@@ -65,8 +66,6 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 LuaTableWrapper textTable = settings.GetTable("text");
                 if (textTable != null)
                 {
-                    // A later plain-string text does not clear this path, so a resource change
-                    // would bring the resource text back over it.
                     _textPath = textTable;
                     Element.Text = Module.Platform.Resources.GetString(textTable);
                 }
@@ -75,6 +74,7 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             string tooltip = settings.GetString("tooltip");
             if (tooltip != null)
             {
+                _tooltipPath = null;
                 Element.Tooltip = tooltip;
             }
             else

@@ -42,6 +42,7 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             string text = settings.GetString("text");
             if (text != null)
             {
+                _textPath = null;
                 Element.Text = text;
             }
             else

@@ -41,11 +41,12 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
         {
             base.UpdateInternal(parent, settings);
 
-            // A string label takes precedence. Setting a string does not clear an earlier
-            // _textPath, so a resource change can later overwrite that string.
+            // A string label takes precedence and clears an earlier _textPath, so a resource
+            // change does not overwrite that string.
             var value = LuaWrapperHelper.GetString(settings, FennelinLua.Label);
             if (value != null)
             {
+                _textPath = null;
                 Element.Label = value;
             }
             else
