@@ -265,7 +265,7 @@ namespace DalbeDex.UI.FennelinCanvas
                 str_l = str_l.Substring(0, str_l.Length - 1);
             }
 
-            return new GridLength(str_l.Length > 0 ? double.Parse(str_l) : 1, unit);
+            return new GridLength(str_l.Length > 0 ? double.Parse(str_l, System.Globalization.CultureInfo.InvariantCulture) : 1, unit);
         }
 
         private static FontAwesomeIcon? GetIcon(string icon)
