@@ -164,6 +164,9 @@ namespace DalbeDex.UI.FennelinCanvas
 
         private void StartShowing(int duration)
         {
+            _hideMessageTimer?.Dispose();
+            _hideMessageTimer = null;
+
             // Opacity starts at 0 before the panel is made visible, so it does not appear at full
             // opacity before the fade-in starts.
             this.Opacity = 0;
@@ -177,8 +180,12 @@ namespace DalbeDex.UI.FennelinCanvas
             DoubleAnimation d1 = new DoubleAnimation(0.0, 1.0, TimeSpan.FromSeconds(1));
             // After the 1 s fade-in, the timer fires once at (duration - 1) s and then every 10 s;
             // e.g. duration 5 gives a fade-out starting 4 s after full opacity. A duration of 0
-            // gives a negative due time.
-            d1.Completed += (s, e) => _hideMessageTimer = new Timer((state) => this.Hide(1), null, (duration - 1) * 1000, 10000);
+            // or less starts the fade-out at once.
+            d1.Completed += (s, e) =>
+            {
+                _hideMessageTimer?.Dispose();
+                _hideMessageTimer = new Timer((state) => this.Hide(1), null, Math.Max(duration - 1, 0) * 1000, 10000);
+            };
             this.BeginAnimation(OpacityProperty, d1);
         }
 
