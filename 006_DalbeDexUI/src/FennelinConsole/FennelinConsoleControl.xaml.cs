@@ -164,7 +164,7 @@ namespace DalbeDex.UI.FennelinConsole
         /// </summary>
         private string FormatScript(string script)
         {
-            var m = new Regex(@"^([0-9a-zA-Z_]+)(?:\s*\([\s\S]*\)?;)?$").Match(script);
+            var m = new Regex(@"^([0-9a-zA-Z_]+)(?:\s*\([^;]*\)?;)?$").Match(script);
 
             if (m.Success && m.Groups.Count > 1)
                 script = "return " + script;
