@@ -27,7 +27,7 @@ namespace DalbeDex.Core.Modules._Experemental.SP
         private SP_INT32 _spInt32Type;
         private SP_INT16 _spInt16Type;
         private SP_INT8 _spInt8Type;
-        private SP_UINT32 _spUintT32Type;
+        private SP_UINT32 _spUint32Type;
         private SP_UINT16 _spUint16Type;
         private SP_UINT8 _spUint8Type;
         private SP_IQ20 _spIq20Type;
@@ -40,7 +40,7 @@ namespace DalbeDex.Core.Modules._Experemental.SP
         public SP_INT32 SPInt32Type => _spInt32Type;
         public SP_INT16 SPInt16Type => _spInt16Type;
         public SP_INT8 SPInt8Type => _spInt8Type;
-        public SP_UINT32 SPUint32Type => _spUintT32Type;
+        public SP_UINT32 SPUint32Type => _spUint32Type;
         public SP_UINT16 SPUint16Type => _spUint16Type;
         public SP_UINT8 SPUint8Type => _spUint8Type;
         public SP_IQ20 SPIq20Type => _spIq20Type;
@@ -67,11 +67,11 @@ namespace DalbeDex.Core.Modules._Experemental.SP
         /// </summary>
         private static void LoadResourceLua(Lua lua, string fileName)
         {
-            var aEeAssembly = typeof(SPModule).Assembly;
+            var assembly = typeof(SPModule).Assembly;
             // The manifest resource name is the namespace path plus the file name, so
             // "Types.__SP_EVENT" maps to the embedded file under the Luas/Types folder.
             fileName = $"DalbeDex.Core.Modules._Experemental.SP.Luas.{fileName}.lua";
-            using (Stream stream = aEeAssembly.GetManifestResourceStream(fileName))
+            using (Stream stream = assembly.GetManifestResourceStream(fileName))
             using (StreamReader reader = new StreamReader(stream))
             {
                 try
@@ -94,7 +94,7 @@ namespace DalbeDex.Core.Modules._Experemental.SP
             _spInt32Type = new SP_INT32(Factory);
             _spInt16Type = new SP_INT16(Factory);
             _spInt8Type = new SP_INT8(Factory);
-            _spUintT32Type = new SP_UINT32(Factory);
+            _spUint32Type = new SP_UINT32(Factory);
             _spUint16Type = new SP_UINT16(Factory);
             _spUint8Type = new SP_UINT8(Factory);
             _spIq20Type = new SP_IQ20(Factory);

@@ -48,14 +48,14 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Types
             {
                 return FromBytesInternal(data, mask, koef, round, startBit, endBit);
             }
-            var num = new object[size];
+            var values = new object[size];
             for (int j = 0; j < size; j++)
             {
-                var numArrary = new byte[ByteCount];
-                Array.Copy(data, j * ByteCount, numArrary, 0, ByteCount);
-                num[j] = FromBytesInternal(numArrary, mask, koef, round, startBit, endBit);
+                var itemBytes = new byte[ByteCount];
+                Array.Copy(data, j * ByteCount, itemBytes, 0, ByteCount);
+                values[j] = FromBytesInternal(itemBytes, mask, koef, round, startBit, endBit);
             }
-            return num;
+            return values;
         }
 
         protected int GetBits(int number, int from, int to)
@@ -67,31 +67,31 @@ namespace DalbeDex.Core.Modules._Experemental.Common.Types
         }
         public sealed override byte[] ToBytes(object value, int size)
         {
-            Array numArray;
+            Array items;
             if (value is LuaTable values)
             {
-                numArray = LuaHelper.ToArray(values);
+                items = LuaHelper.ToArray(values);
             }
             else
             {
                 // Any non-table value counts as one element. If size exceeds the element count,
                 // GetValue throws IndexOutOfRangeException.
-                numArray = new[] { value };
+                items = new[] { value };
             }
-            var numArray1 = new byte[ByteCount * size];
+            var bytes = new byte[ByteCount * size];
             for (int j = 0; j < size; j++)
             {
-                var value1 = new byte[ByteCount];
+                var itemBytes = new byte[ByteCount];
                 // Convert.ChangeType rounds to even for integer T, so 2.5 gives 2 and 3.5 gives 4.
                 // Whole numbers come from the script as long.
-                if(numArray.GetValue(j) is double || numArray.GetValue(j) is long) 
-                    ToBytesInternal(value1, (T)Convert.ChangeType(numArray.GetValue(j), typeof(T)));
-                else if(numArray.GetValue(j) is T)
-                    ToBytesInternal(value1, (T)numArray.GetValue(j));
+                if(items.GetValue(j) is double || items.GetValue(j) is long) 
+                    ToBytesInternal(itemBytes, (T)Convert.ChangeType(items.GetValue(j), typeof(T)));
+                else if(items.GetValue(j) is T)
+                    ToBytesInternal(itemBytes, (T)items.GetValue(j));
                 // Elements that are neither a number nor T leave their slot zero-filled.
-                Array.Copy(value1, 0, numArray1, j * ByteCount, ByteCount);
+                Array.Copy(itemBytes, 0, bytes, j * ByteCount, ByteCount);
             }
-            return numArray1;
+            return bytes;
         }
     }
 }
