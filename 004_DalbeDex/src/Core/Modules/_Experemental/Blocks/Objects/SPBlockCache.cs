@@ -77,11 +77,11 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
         {
             for (var i = offset; i < offset + size; i++)
             {
-                byte _state = _cacheState[i];
+                byte unitState = _cacheState[i];
                 // A unit passes only when its state bits are a subset of the given mask. A unit
                 // whose state is 0 therefore passes for any mask, and OR-ing flags asks whether
                 // each unit is in any one of those states.
-                if ((_state & state) != _state)
+                if ((unitState & state) != unitState)
                 {
                     return false;
                 }
@@ -328,35 +328,35 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
         protected List<SPSegment> GetSegments(SPSegment segment, byte state, int maxSize)
         {
             List<SPSegment> list = new List<SPSegment>();
-            SPSegment _segment = null;
+            SPSegment run = null;
             for (var i = segment.Offset; i <= segment.Last; i++)
             {
-                byte _state = _cacheState[i];
+                byte unitState = _cacheState[i];
                 // Same subset rule as State: a unit joins a run only when all of its bits are
                 // inside the mask, so a unit whose state is 0 matches every mask.
-                if ((_state & state) == _state)
+                if ((unitState & state) == unitState)
                 {
-                    if (_segment == null)
+                    if (run == null)
                     {
-                        _segment = new SPSegment() { Offset = i, Size = 0 };
+                        run = new SPSegment() { Offset = i, Size = 0 };
                     }
-                    _segment.Size++;
+                    run.Size++;
 
                     // A run is closed either when it reaches maxSize units or at the last unit, so
                     // runs never exceed maxSize. For example, with maxSize 2 and units 0 to 4 all
                     // matching, the runs are (0,2), (2,2) and (4,1). With maxSize 0 each run stays
                     // open until a non-matching unit.
-                    if ((maxSize > 0 && _segment.Size == maxSize) || i == segment.Last)
+                    if ((maxSize > 0 && run.Size == maxSize) || i == segment.Last)
                     {
-                        list.Add(_segment);
-                        _segment = null;
+                        list.Add(run);
+                        run = null;
                         continue;
                     }
                 }
-                else if (_segment != null)
+                else if (run != null)
                 {
-                    list.Add(_segment);
-                    _segment = null;
+                    list.Add(run);
+                    run = null;
                 }
             }
             return list;

@@ -25,15 +25,15 @@ namespace DalbeDex.Core.Modules._Experemental.Streams.Objects
         /// </summary>
         protected override void RunInternal(SPStream owner, SPStreamBlockArgs args)
         {
-            SPBlock _block = (SPBlock)args.Block;
-            SPValType _type = (SPValType)args.Type;
+            SPBlock block = (SPBlock)args.Block;
+            SPValType type = (SPValType)args.Type;
 
             // The byte count is the element count times the element size. For example, Size 4 with
             // a 2-byte type reads 8 bytes.
-            byte[] buff = owner.ReadSync(args.Size.Value * _type.ByteCount);
+            byte[] buff = owner.ReadSync(args.Size.Value * type.ByteCount);
             // The block is only written after all bytes have arrived. On a timeout the block stays
             // unchanged.
-            _block.Write(args.Offset.Value, buff, null);
+            block.Write(args.Offset.Value, buff, null);
             // OnRead is raised only after the data has been written into the block.
             owner.OnRead.Raise(args.Callback);
         }

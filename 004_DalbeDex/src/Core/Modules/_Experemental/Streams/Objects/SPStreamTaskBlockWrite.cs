@@ -25,13 +25,13 @@ namespace DalbeDex.Core.Modules._Experemental.Streams.Objects
         /// </summary>
         protected override void RunInternal(SPStream owner, SPStreamBlockArgs args)
         {
-            SPBlock _block = (SPBlock)args.Block;
-            SPValType _type = (SPValType)args.Type;
+            SPBlock block = (SPBlock)args.Block;
+            SPValType type = (SPValType)args.Type;
 
             // For example, Size 3 with a 4-byte type reads 12 bytes from the block, starting at
             // Offset.
-            int _size = args.Size.Value * _type.ByteCount;
-            byte[] buff = _block.Read(args.Offset.Value, _size, null);
+            int size = args.Size.Value * type.ByteCount;
+            byte[] buff = block.Read(args.Offset.Value, size, null);
             // This call blocks until all bytes are written or WriteTimeout expires, and it also
             // removes echo if RemoveEcho is set.
             owner.WriteSync(buff);
