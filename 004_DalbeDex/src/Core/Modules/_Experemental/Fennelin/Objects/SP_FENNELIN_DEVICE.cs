@@ -105,22 +105,22 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
 
         private SPConnInfo ValidateConnection(SPUartInfo info, int baudRate)
         {
-            SP_CONN_UART uartType = null;
+            SP_CONN_UART uart = null;
             Blocks.Objects.SP_BLOCK_MEM block = null;
             try{
                 
-                uartType = Factory.SPConnModule.SPConnUartType.Create();
-                uartType.Port.Value = info.Port;
-                uartType.BaudRate.Value = baudRate;
-                uartType.OneWire.Value = ((SP_CONN_UART) _connection.Value).OneWire.Value;
-                uartType.WriteTimeout.Value = _connection.Value.WriteTimeout.Value;
-                uartType.ReadTimeout.Value = _connection.Value.ReadTimeout.Value;
-                uartType.Connect(null);
+                uart = Factory.SPConnModule.SPConnUartType.Create();
+                uart.Port.Value = info.Port;
+                uart.BaudRate.Value = baudRate;
+                uart.OneWire.Value = ((SP_CONN_UART) _connection.Value).OneWire.Value;
+                uart.WriteTimeout.Value = _connection.Value.WriteTimeout.Value;
+                uart.ReadTimeout.Value = _connection.Value.ReadTimeout.Value;
+                uart.Connect(null);
 
                 var validator = _validator.Value; 
                 if(validator?.Callback != null){
                     var packet = SPFennelinPacket.Read(validator.Region, validator.Offset, validator.Size);
-                    var task = new SPStreamTaskFennelin(uartType, packet, null);
+                    var task = new SPStreamTaskFennelin(uart, packet, null);
 
                     block = Factory.SPBlockModule.SPBlockMemType.Create();
                     block.Size.Value = validator.Size;
@@ -149,8 +149,8 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             }
             finally
             {
-                if(uartType != null)
-                    uartType.Destroy();
+                if(uart != null)
+                    uart.Destroy();
                 if(block != null)
                     block.Destroy();
             }

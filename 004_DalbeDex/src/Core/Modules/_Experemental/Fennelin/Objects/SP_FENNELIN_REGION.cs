@@ -34,7 +34,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
         protected override void PullInternal(SPSegment segment, Action<Exception> callback)
         {
             var device = _device.Value;
-            var uartType = device.Connection.Value;
+            var connection = device.Connection.Value;
 
             var size = 1;
 
@@ -45,7 +45,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             }
 
             var packet = SPFennelinPacket.Read(_number.Value, StartAddress.Value + segment.Offset / size, (byte)segment.Size);
-            var task = new SPStreamTaskFennelin(uartType, packet, (error => {
+            var task = new SPStreamTaskFennelin(connection, packet, (error => {
 
                 if (error != null) {
                     callback(error);
@@ -64,13 +64,13 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
                 }
             }));
 
-            uartType.AddTask(task);
+            connection.AddTask(task);
         }
 
         protected override void PushInternal(SPSegment segment, Action<Exception> callback)
         {
             var device = _device.Value;
-            var uartType = device.Connection.Value;
+            var connection = device.Connection.Value;
 
             var size = 1;
 
@@ -82,7 +82,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
 
             var data = ReadInternal(segment);
             var packet = SPFennelinPacket.Write(_number.Value, StartAddress.Value + segment.Offset / size, data);
-            var task = new SPStreamTaskFennelin(uartType, packet, (error => {
+            var task = new SPStreamTaskFennelin(connection, packet, (error => {
 
                 if (error != null) {
                     callback(error);
@@ -99,7 +99,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
                 }
             }));
 
-            uartType.AddTask(task);
+            connection.AddTask(task);
         }
 
         public void LoadFirmware(SPLoadFirmwareArgs args) {
@@ -116,7 +116,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
                    Factory.Platform.AddFunction(callback, 0);
             }
             else {
-                var task = new System.Action<System.Threading.Tasks.Task>(res => {
+                var continuation = new System.Action<System.Threading.Tasks.Task>(res => {
                     var e = res.Exception?.InnerException ?? res.Exception;
                     if(e == null) {
                         LoadFirmware(args.Id, args.Key);
@@ -135,14 +135,14 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
                         "firmwares", 
                         args.Id, 
                         "empty"
-                    }).ContinueWith(task);
+                    }).ContinueWith(continuation);
                 }
                 else {
                     ServerConnection.Instance.GetFile(path, new [] {
                         "firmwares", 
                         args.Id, 
                         args.Key
-                    }).ContinueWith(task);
+                    }).ContinueWith(continuation);
                 }
             }
         }
