@@ -362,10 +362,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                 this._line = null;
                 if (e.RightButton == MouseButtonState.Pressed)
                 {
-                    Point newPosition = _prev.Value;
+                    Point oldPosition = _prev.Value;
                     _prev = e.GetPosition(container);
 
-                    Point pos1 = newPosition;
+                    Point pos1 = oldPosition;
                     Point pos2 = _prev.Value;
 
                     double xDif = pos2.X - pos1.X;
@@ -382,7 +382,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                     }
                     else
                     {
-                        _prev = newPosition;
+                        _prev = oldPosition;
                     }
                 }
                 else

@@ -377,28 +377,28 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
         public void Accept()
         {
 
-            double maxMin = double.MaxValue;
-            double minMax = double.MinValue;
+            double minX = double.MaxValue;
+            double maxX = double.MinValue;
 
             foreach (var line in _lines)
             {
                 if (line.Buffer.Count > 0)
                 {
-                    if (maxMin > line.Buffer.Min.X)
+                    if (minX > line.Buffer.Min.X)
                     {
-                        maxMin = line.Buffer.Min.X;
+                        minX = line.Buffer.Min.X;
                     }
 
-                    if (minMax < line.Buffer.Max.X)
+                    if (maxX < line.Buffer.Max.X)
                     {
-                        minMax = line.Buffer.Max.X;
+                        maxX = line.Buffer.Max.X;
                     }
                 }
             }
 
             foreach (var line in _lines)
             {
-                line.Accept(maxMin, minMax);
+                line.Accept(minX, maxX);
             }
 
         }

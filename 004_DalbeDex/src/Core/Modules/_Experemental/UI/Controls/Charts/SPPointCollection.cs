@@ -14,13 +14,13 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
         /// point. For example, at pixel X 0, 4 and 12 the middle point is dropped. The first point
         /// is always kept.
         /// </summary>
-        private static List<Point> GetSimpleZoomed(SPCoordSystem system, List<Point> rowPoints, List<Point> rowZoomed)
+        private static List<Point> GetSimpleZoomed(SPCoordSystem system, List<Point> rawPoints, List<Point> rawZoomed)
         {
-            // rowZoomed is filled with the untransformed source points at the same indices as the
+            // rawZoomed is filled with the untransformed source points at the same indices as the
             // returned pixel points. This lets GetPointAt map a drawn point back to raw data.
-            rowZoomed.Clear();
+            rawZoomed.Clear();
             var zoomed = new List<Point>();
-            var points = system.ToPoints(rowPoints);
+            var points = system.ToPoints(rawPoints);
 
             for (var i = 0; i < points.Length; i++)
             {
@@ -29,7 +29,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                 if (zoomed.Count == 0)
                 {
                     zoomed.Add(point);
-                    rowZoomed.Add(rowPoints[i]);
+                    rawZoomed.Add(rawPoints[i]);
                 }
                 else
                 {
@@ -42,7 +42,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                     if (line > DEFAULT_QUALITY)
                     {
                         zoomed.Add(point);
-                        rowZoomed.Add(rowPoints[i]);
+                        rawZoomed.Add(rawPoints[i]);
                     }
                 }
             }
@@ -50,18 +50,18 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
             return zoomed;
         }
 
-        private static List<Point> GetRowZoomed(SPCoordSystem system, List<Point> rowPoints, List<Point> rowZoomed)
+        private static List<Point> GetRawZoomed(SPCoordSystem system, List<Point> rawPoints, List<Point> rawZoomed)
         {
-            rowZoomed.Clear();
+            rawZoomed.Clear();
             var zoomed = new List<Point>();
-            var points = system.ToPoints(rowPoints);
+            var points = system.ToPoints(rawPoints);
 
             for (var i = 0; i < points.Length; i++)
             {
                 var point = points[i];
 
                 zoomed.Add(point);
-                rowZoomed.Add(rowPoints[i]);
+                rawZoomed.Add(rawPoints[i]);
             }
 
             return zoomed;
@@ -72,11 +72,11 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
         /// This is an iterative Douglas-Peucker with a 1-pixel tolerance. The stack holds pairs
         /// pushed as a and then b, so they are popped as b and then a.
         /// </summary>
-        private static List<Point> GetDouglasPeuckerZoomed(SPCoordSystem system, List<Point> rowPoints, List<Point> rowZoomed)
+        private static List<Point> GetDouglasPeuckerZoomed(SPCoordSystem system, List<Point> rawPoints, List<Point> rawZoomed)
         {
-            rowZoomed.Clear();
+            rawZoomed.Clear();
             var zoomed = new List<Point>();
-            var points = system.ToPoints(rowPoints);
+            var points = system.ToPoints(rawPoints);
 
             var stack = new Stack<int>();
             stack.Push(0);
@@ -138,7 +138,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                 if (keep[i])
                 {
                     zoomed.Add(points[i]);
-                    rowZoomed.Add(rowPoints[i]);
+                    rawZoomed.Add(rawPoints[i]);
                 }
             }
 
