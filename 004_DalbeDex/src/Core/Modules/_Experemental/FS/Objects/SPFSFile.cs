@@ -97,15 +97,15 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects
             if (_watcher == null)
             {
                 var lastWriteTime = DateTime.MinValue;
-                var tmp = Factory.SPFSModule.GetFullPath(Name.Value);
-                var path = Path.GetDirectoryName(tmp);
+                var fullPath = Factory.SPFSModule.GetFullPath(Name.Value);
+                var path = Path.GetDirectoryName(fullPath);
                 _watcher = new FileSystemWatcher(path);
                 _watcher.EnableRaisingEvents = true;
                 _watcher.NotifyFilter = NotifyFilters.LastWrite;
                 _watcher.Changed += (sernder, args) =>
                 {
                     var lwt = File.GetLastWriteTime(args.FullPath);
-                    if (args.FullPath == tmp && lastWriteTime != lwt)
+                    if (args.FullPath == fullPath && lastWriteTime != lwt)
                     {
                         lastWriteTime = lwt;
                         _onChange.Raise(null);

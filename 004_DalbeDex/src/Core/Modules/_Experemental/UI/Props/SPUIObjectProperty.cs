@@ -25,10 +25,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Props
 		{
 			// The base notification is deferred through the helper rather than raised on the
 			// setting thread.
-			SPUIHelper.Invoke(() => im(args));
+			SPUIHelper.Invoke(() => RaiseBaseValueChanged(args));
 		}
 
-		private void im(SPValueEventArgs<T> args)
+		private void RaiseBaseValueChanged(SPValueEventArgs<T> args)
 		{
 			base.OnValueChanged(args);
 		}
