@@ -105,7 +105,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
 
     public byte Region => _region;
 
-    public int Start => (int)_start;
+    public int Start => _start;
 
     public byte Size => _size;
 

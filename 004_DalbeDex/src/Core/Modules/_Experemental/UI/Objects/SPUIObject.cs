@@ -93,34 +93,34 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
 			_horizontalContentAlign.ValueChanged += (s, a) => { _control.HorizontalContentAlignment = (HorizontalAlignment)a.NewValue; };
 
 			_width = RegisterProperty<double>("Width");
-			_width.ValueChanged += (s, a) => { _control.Width = (double)a.NewValue; };
+			_width.ValueChanged += (s, a) => { _control.Width = a.NewValue; };
 			_minWidth = RegisterProperty<double>("MinWidth");
-			_minWidth.ValueChanged += (s, a) => { _control.MinWidth = (double)a.NewValue; };
+			_minWidth.ValueChanged += (s, a) => { _control.MinWidth = a.NewValue; };
 			_maxWidth = RegisterProperty<double>("MaxWidth");
-			_maxWidth.ValueChanged += (s, a) => { _control.MaxWidth = (double)a.NewValue; };
+			_maxWidth.ValueChanged += (s, a) => { _control.MaxWidth = a.NewValue; };
 
 			_height = RegisterProperty<double>("Height");
-			_height.ValueChanged += (s, a) => { _control.Height = (double)a.NewValue; };
+			_height.ValueChanged += (s, a) => { _control.Height = a.NewValue; };
 			_minHeight = RegisterProperty<double>("MinHeight");
-			_minHeight.ValueChanged += (s, a) => { _control.MinHeight = (double)a.NewValue; };
+			_minHeight.ValueChanged += (s, a) => { _control.MinHeight = a.NewValue; };
 			_maxHeight = RegisterProperty<double>("MaxHeight");
-			_maxHeight.ValueChanged += (s, a) => { _control.MaxHeight = (double)a.NewValue; };
+			_maxHeight.ValueChanged += (s, a) => { _control.MaxHeight = a.NewValue; };
 
 			_row = RegisterProperty<int>("Row");
-			_row.ValueChanged += (s, a) => { _control.Row = (int)a.NewValue; };
+			_row.ValueChanged += (s, a) => { _control.Row = a.NewValue; };
 			_rowSpan = RegisterProperty<int>("RowSpan");
-			_rowSpan.ValueChanged += (s, a) => { _control.RowSpan = (int)a.NewValue; };
+			_rowSpan.ValueChanged += (s, a) => { _control.RowSpan = a.NewValue; };
 			_column = RegisterProperty<int>("Column");
-			_column.ValueChanged += (s, a) => { _control.Column = (int)a.NewValue; };
+			_column.ValueChanged += (s, a) => { _control.Column = a.NewValue; };
 			_columnSpan = RegisterProperty<int>("ColumnSpan");
-			_columnSpan.ValueChanged += (s, a) => { _control.ColumnSpan = (int)a.NewValue; };
+			_columnSpan.ValueChanged += (s, a) => { _control.ColumnSpan = a.NewValue; };
 
 			_margin = RegisterProperty<string>("Margin");
 			// Margin and padding are kept as strings and turned into a Thickness by the helper on
 			// every change.
-			_margin.ValueChanged += (s, a) => { _control.Margin = SPUIHelper.GetThickness((string)a.NewValue); };
+			_margin.ValueChanged += (s, a) => { _control.Margin = SPUIHelper.GetThickness(a.NewValue); };
 			_padding = RegisterProperty<string>("Padding");
-			_padding.ValueChanged += (s, a) => { _control.Padding = SPUIHelper.GetThickness((string)a.NewValue); };
+			_padding.ValueChanged += (s, a) => { _control.Padding = SPUIHelper.GetThickness(a.NewValue); };
 			_backgroundColor = RegisterProperty<string>("BackgroundColor");
 			_backgroundColor.ValueChanged += (s, a) => { _control.BackgroundColor = SPUIHelper.GetBrush(a.NewValue); };
 			_backgroundColorHover = RegisterProperty<string>("BackgroundColorHover");
@@ -133,10 +133,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
 			// count.
 			_visibility.ValueChanged += (s, a) => { _control.Visibility = (System.Windows.Visibility)(byte)a.NewValue; };
 			_disabled = RegisterProperty<bool>("Disabled");
-			_disabled.ValueChanged += (s, a) => { _control.Disabled = (bool)a.NewValue; };
+			_disabled.ValueChanged += (s, a) => { _control.Disabled = a.NewValue; };
 
 			_opacity = RegisterProperty<double>("Opacity");
-			_opacity.ValueChanged += (s, a) => { _control.Opacity = (double)a.NewValue; };
+			_opacity.ValueChanged += (s, a) => { _control.Opacity = a.NewValue; };
 
 			_onResize = RegisterEventProperty("OnResize", SPUIModule.ON_RESIZE);
 			// Forwards every WPF size change to scripts as OnResize with the new width and height;

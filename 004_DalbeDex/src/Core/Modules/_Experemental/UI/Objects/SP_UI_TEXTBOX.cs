@@ -19,7 +19,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
         {
            
             _validator =
-                RegisterProperty("Validator", (SP_ValueValidator) Control.Validator);
+                RegisterProperty("Validator", Control.Validator);
             _validator.ValueChanged += (sender, args) => { Control.Validator = args.NewValue; };
 
             _selectionColor =

@@ -272,7 +272,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Properties
 		private void UpdatePresetsColors()
 		{
 			string borderColor = (_presetsStyle != null ? SPPropertyListHelper.GetString(_presetsStyle, "BorderColor") : null);
-			Brush activeColor = (borderColor != null ? (Brush)SPUIHelper.GetBrush(borderColor) : Brushes.Yellow);
+			Brush activeColor = (borderColor != null ? SPUIHelper.GetBrush(borderColor) : Brushes.Yellow);
 
 			foreach(SPButtonControl presetBtn in presets.Children)
 			{
