@@ -170,20 +170,17 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
                     case "S3":
                         length = int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
                         int.Parse(hex.Substring(6, 6), System.Globalization.NumberStyles.HexNumber);
-                        var d0 = StringToByteArray(hex.Substring(12, (length - 5) * 2));
-                        list.AddRange(d0);
+                        list.AddRange(StringToByteArray(hex.Substring(12, (length - 5) * 2)));
                         break;
                     case "S2":
                         length = int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
                         int.Parse(hex.Substring(4, 6), System.Globalization.NumberStyles.HexNumber);
-                        var d1 = StringToByteArray(hex.Substring(10, (length - 4) * 2));
-                        list.AddRange(d1);
+                        list.AddRange(StringToByteArray(hex.Substring(10, (length - 4) * 2)));
                         break;
                     case "S1":
                         length = int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
                         int.Parse(hex.Substring(4, 4), System.Globalization.NumberStyles.HexNumber);
-                        var d2 = StringToByteArray(hex.Substring(8, (length - 3) * 2));
-                        list.AddRange(d2);
+                        list.AddRange(StringToByteArray(hex.Substring(8, (length - 3) * 2)));
                         break;
                 }
             }
