@@ -15,7 +15,7 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
     {
         #region Private Fields
 
-        private const int DEFAULT_ADDRESS_TYPE = 0x0101;
+        private const int DEFAULT_ADDRESS_TYPE = SPFennelinModule.ADDRESS_TYPE_BYTE;
         // A packet carries its length in one byte, so a segment must stay under 256 bytes.
         private const int DEFAULT_PACKET_SIZE = 128;
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();

@@ -39,9 +39,9 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             var size = 1;
 
             switch(device.AddressType.Value) {
-                case 0x0101: size = 1; break;
-                case 0x0102: size = 2; break;
-                case 0x0103: size = 4; break;
+                case SPFennelinModule.ADDRESS_TYPE_BYTE: size = 1; break;
+                case SPFennelinModule.ADDRESS_TYPE_WORD: size = 2; break;
+                case SPFennelinModule.ADDRESS_TYPE_DWORD: size = 4; break;
             }
 
             var packet = SPFennelinPacket.Read(_number.Value, StartAddress.Value + segment.Offset / size, (byte)segment.Size);
@@ -75,9 +75,9 @@ namespace DalbeDex.Core.Modules._Experemental.Fennelin.Objects
             var size = 1;
 
             switch(device.AddressType.Value) {
-                case 0x0101: size = 1; break;
-                case 0x0102: size = 2; break;
-                case 0x0103: size = 4; break;
+                case SPFennelinModule.ADDRESS_TYPE_BYTE: size = 1; break;
+                case SPFennelinModule.ADDRESS_TYPE_WORD: size = 2; break;
+                case SPFennelinModule.ADDRESS_TYPE_DWORD: size = 4; break;
             }
 
             var data = ReadInternal(segment);
