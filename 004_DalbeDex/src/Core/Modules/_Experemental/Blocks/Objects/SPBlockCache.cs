@@ -22,9 +22,9 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
         /// Each state is a separate bit so that callers can combine them into masks for State and
         /// GetSegments. SetStateInternal stores only a single value per unit.
         /// </summary>
-        private const byte VALIDATED = 1;
-        private const byte INVALIDATED = 2;
-        private const byte MODIFIED = 4;
+        private const byte VALIDATED = SPCacheModule.VALIDATED;
+        private const byte INVALIDATED = SPCacheModule.INVALIDATED;
+        private const byte MODIFIED = SPCacheModule.MODIFIED;
 
         private static readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
 

@@ -10,10 +10,10 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
     /// chosen encoding.
     /// </summary>
     public class SP_FS_TEXT_FILE : SPFSFile {
-        private const int ENCODING_UTF8 = 4101;
-        private const int ENCODING_ASCII = 4102;
-        private const int SEEK_BEGIN = 4103;
-        private const int SEEK_END = 4105;
+        private const int ENCODING_UTF8 = SPFSModule.TEXT_ENCODING_UTF8;
+        private const int ENCODING_ASCII = SPFSModule.TEXT_ENCODING_ASCII;
+        private const int SEEK_BEGIN = SPFSModule.SEEK_ORIGIN_BEGIN;
+        private const int SEEK_END = SPFSModule.SEEK_ORIGIN_END;
 
         private readonly SP_ObjectProperty<int> _encoding;
         private StreamReader _streamReader;
