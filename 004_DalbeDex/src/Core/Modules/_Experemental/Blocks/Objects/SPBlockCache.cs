@@ -7,6 +7,8 @@ using DalbeDex.Core.Modules._Experemental.Caches;
 using DalbeDex.Core.Modules._Experemental.Common.Args;
 using DalbeDex.Core.Modules._Experemental.Caches.Args;
 using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
+using DalbeDex.Core.Modules._Experemental.Errors;
+using DalbeDex.Core.Modules._Experemental.SP;
 using DalbeDex.Core.Modules._Experemental;
 using DalbeDex.Core.Modules._Experemental.Common;
 using DalbeDex.Core.Platforms;
@@ -104,7 +106,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
             // completion chain of the last segment.
             Task.Run(() =>
             {
-                int result = 0;
+                int result = SPModule.OK;
                 try
                 {
                     var segment = GetSegment(0, Size.Value);
@@ -144,7 +146,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                             }
                             else
                             {
-                                _onPull.Raise(callback, -1);
+                                _onPull.Raise(callback, SPErrModule.ERROR);
                             }
                         });
                     };
@@ -154,10 +156,10 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                 {
                     logger.Error(ex);
                     ex = ex.InnerException ?? ex;
-                    result = (ex is PlatformModuleException pex) ? pex.ErrorCode : -1;
+                    result = (ex is PlatformModuleException pex) ? pex.ErrorCode : SPErrModule.ERROR;
                     
                     Factory.Platform.LogError(ex.Message ?? "");
-                    if (result == -1)
+                    if (result == SPErrModule.ERROR)
                         Factory.Platform.LogError(ex);
                     _onPull.Raise(callback, result);
                 }
@@ -170,7 +172,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
 
             Task.Run(() =>
             {
-                int result = 0;
+                int result = SPModule.OK;
                 try
                 {
                     var segment = GetSegment(0, Size.Value);
@@ -184,7 +186,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                         prev = RaiseProgress(total, segments.Count, prev, progress);
                         if (segments.Count == 0)
                         {
-                            _onPush.Raise(callback, 0);
+                            _onPush.Raise(callback, SPModule.OK);
                             OnChanged();
                             return;
                         }
@@ -202,7 +204,7 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                             }
                             else
                             {
-                                _onPush.Raise(callback, -1);
+                                _onPush.Raise(callback, SPErrModule.ERROR);
                             }
                         });
                     };
@@ -213,10 +215,10 @@ namespace DalbeDex.Core.Modules._Experemental.Blocks.Objects
                 {
                     logger.Error(ex);
                     ex = ex.InnerException ?? ex;
-                    result = (ex is PlatformModuleException pex) ? pex.ErrorCode : -1;
+                    result = (ex is PlatformModuleException pex) ? pex.ErrorCode : SPErrModule.ERROR;
 
                     Factory.Platform.LogError(ex.Message ?? "");
-                    if (result == -1)
+                    if (result == SPErrModule.ERROR)
                         Factory.Platform.LogError(ex);
                     _onPush.Raise(callback, result);
                 }

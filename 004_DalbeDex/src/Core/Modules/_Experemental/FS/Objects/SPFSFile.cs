@@ -7,6 +7,7 @@ using DalbeDex.Core.Modules._Experemental.Common.Interfaces;
 using DalbeDex.Core.Modules._Experemental.Common.Objects;
 using DalbeDex.Core.Modules._Experemental.Errors;
 using DalbeDex.Core.Modules._Experemental.FS.Args;
+using DalbeDex.Core.Modules._Experemental.SP;
 using DalbeDex.Core.Platforms.Wrappers;
 using DalbeDex.Core.Utils;
 using DalbeDex.Core.Wrappers;
@@ -82,7 +83,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects
             else
             {
                 OpenFile(Factory.SPFSModule.GetFullPath(Name.Value));
-                _onOpen.Raise(callback, 0);
+                _onOpen.Raise(callback, SPModule.OK);
             }
         }
 
@@ -139,7 +140,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects
             {
                 _dialogFileName = fileName;
                 OpenFile(fileName);
-                _onOpen.Raise(callback, 0);
+                _onOpen.Raise(callback, SPModule.OK);
             }
         }
 
