@@ -44,10 +44,10 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Objects
             _label.ValueChanged += (sender, args) => {
                 _line.Name = args.NewValue;
             };
-            _visibility = RegisterProperty<int>("Visibility", 0);
+            _visibility = RegisterProperty<int>("Visibility", SPUIModule.VISIBILITY_VISIBLE);
             _visibility.ValueChanged += (sender, args) => {
                 // Only 0 means visible; any other value hides the line.
-                _line.Visible = (args.NewValue == 0);
+                _line.Visible = (args.NewValue == SPUIModule.VISIBILITY_VISIBLE);
             };
             _color = RegisterProperty<string>("Color", DEFAULT_COLOR);
             _color.ValueChanged += (sender, args) =>

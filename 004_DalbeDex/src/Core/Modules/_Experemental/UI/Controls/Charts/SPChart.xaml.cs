@@ -334,7 +334,7 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Charts
                         // Rectangles under 25 pixels on either side are ignored as accidental
                         // drags. For example, a 100 by 50 box on a 600 by 400 plot area scales by 6
                         // and 8.
-                        if (rect.Width >= 25.0 && rect.Height >= 25.0)
+                        if (rect.Width >= SPScreenAction.MIN_SELECTION_SIZE && rect.Height >= SPScreenAction.MIN_SELECTION_SIZE)
                         {
                             double xScale = container.ActualWidth / rect.Width;
                             double yScale = container.ActualHeight / rect.Height;
