@@ -51,10 +51,10 @@ namespace DalbeDex.Core.Modules
             var dirs = string.IsNullOrWhiteSpace(pattern) ? Directory.EnumerateDirectories(path) : Directory.EnumerateDirectories(path, pattern);
             foreach (var dir in dirs)
             {
-                var path2 = dir.Replace(path, string.Empty).Substring(1);
-                var path3 = dir.Replace(_io.Root, string.Empty).Substring(1);
+                var shortName = dir.Replace(path, string.Empty).Substring(1);
+                var fullName = dir.Replace(_io.Root, string.Empty).Substring(1);
 
-                Platform.RunFunction(handler, path2, path3);
+                Platform.RunFunction(handler, shortName, fullName);
             }
         }
 
@@ -66,10 +66,10 @@ namespace DalbeDex.Core.Modules
             var files = string.IsNullOrWhiteSpace(pattern) ? Directory.EnumerateFiles(path) : Directory.EnumerateFiles(path, pattern);
             foreach (var file in files)
             {
-                var path2 = file.Replace(path, string.Empty).Substring(1);
-                var path3 = file.Replace(_io.Root, string.Empty).Substring(1);
+                var shortName = file.Replace(path, string.Empty).Substring(1);
+                var fullName = file.Replace(_io.Root, string.Empty).Substring(1);
 
-                Platform.RunFunction(handler, path2, path3);
+                Platform.RunFunction(handler, shortName, fullName);
             }
         }
 
@@ -219,13 +219,13 @@ namespace DalbeDex.Core.Modules
 
             public void Set(string path, object value)
             {
-                var path2 = path.Split('.');
+                var parts = path.Split('.');
 
                 var node = _json;
-                for (var i = 0; i < path2.Length; i++)
+                for (var i = 0; i < parts.Length; i++)
                 {
-                    var name = path2[i];
-                    if (i == path2.Length - 1)
+                    var name = parts[i];
+                    if (i == parts.Length - 1)
                     {
                         node[name] = new JValue(value);
                     }
@@ -237,9 +237,9 @@ namespace DalbeDex.Core.Modules
                         }
                         else
                         {
-                            var node2 = new JObject();
-                            node[name] = node2;
-                            node = node2;
+                            var childNode = new JObject();
+                            node[name] = childNode;
+                            node = childNode;
                         }
                     }
                 }

@@ -35,10 +35,10 @@ namespace DalbeDex.Core.Modules
             {
                 // Unknown handles, and handles holding something other than a task, are ignored
                 // rather than raising an error.
-                var handleState = Platform.Handles[handle] as ThreadingTask;
-                if (handleState != null)
+                var task = Platform.Handles[handle] as ThreadingTask;
+                if (task != null)
                 {
-                    handleState.Once();
+                    task.Once();
                 }
             }
         }
@@ -48,10 +48,10 @@ namespace DalbeDex.Core.Modules
         {
             lock (Platform.SyncRoot)
             {
-                var handleState = Platform.Handles[handle] as ThreadingTask;
-                if (handleState != null)
+                var task = Platform.Handles[handle] as ThreadingTask;
+                if (task != null)
                 {
-                    handleState.Start();
+                    task.Start();
                 }
             }
         }
@@ -61,10 +61,10 @@ namespace DalbeDex.Core.Modules
         {
             lock (Platform.SyncRoot)
             {
-                var handleState = Platform.Handles[handle] as ThreadingTask;
-                if (handleState != null)
+                var task = Platform.Handles[handle] as ThreadingTask;
+                if (task != null)
                 {
-                    handleState.Stop();
+                    task.Stop();
                 }
             }
         }
@@ -74,12 +74,12 @@ namespace DalbeDex.Core.Modules
         {
             lock (Platform.SyncRoot)
             {
-                var handleState = Platform.Handles[handle] as ThreadingTask;
-                if (handleState != null)
+                var task = Platform.Handles[handle] as ThreadingTask;
+                if (task != null)
                 {
                     // The timer is disposed before the handle is released, so no tick can fire for
                     // a handle that may be reused.
-                    handleState.Stop();
+                    task.Stop();
                     Platform.Handles.Remove(handle);
                 }
             }
