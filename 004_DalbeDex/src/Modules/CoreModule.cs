@@ -195,8 +195,8 @@ namespace DalbeDex.Modules
         [PlatformFunction(365)]
         public double GetBits(double num, int from, int to)
         {
-            var shift = ((1 << to - from + 1) - 1) << from;
-            return ((((UInt32)num) & shift)) >> from;
+            var mask = ((1 << to - from + 1) - 1) << from;
+            return ((((UInt32)num) & mask)) >> from;
         }
     }
 }

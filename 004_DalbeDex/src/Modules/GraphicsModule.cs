@@ -116,8 +116,8 @@ namespace DalbeDex.Modules
 
         private static Color ParseColor(string color)
         {
-            var converter = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
-            return Color.FromArgb(converter.A, converter.R, converter.G, converter.B);
+            var mediaColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
+            return Color.FromArgb(mediaColor.A, mediaColor.R, mediaColor.G, mediaColor.B);
         }
 
         [PlatformFunction(201)]
@@ -279,8 +279,8 @@ namespace DalbeDex.Modules
                 var table = new LuaTableWrapper();
                 if (table != null)
                 {
-                    var format = Image.GetPixelFormatSize((System.Drawing.Imaging.PixelFormat) pixelFormat) / 8;
-                    var span = bitmapData.Stride - (element.Bitmap.Width*format);
+                    var bytesPerPixel = Image.GetPixelFormatSize((System.Drawing.Imaging.PixelFormat) pixelFormat) / 8;
+                    var span = bitmapData.Stride - (element.Bitmap.Width*bytesPerPixel);
 
                     var pixelShift = 0;
                     for (var i = 0; i < buffer.Length; i++)
@@ -314,11 +314,11 @@ namespace DalbeDex.Modules
                 bitmapData = element.Bitmap.LockBits(rec, System.Drawing.Imaging.ImageLockMode.ReadWrite,
                     (System.Drawing.Imaging.PixelFormat) pixelFormat);
 
-                var format = Image.GetPixelFormatSize((System.Drawing.Imaging.PixelFormat) pixelFormat) / 8;
+                var bytesPerPixel = Image.GetPixelFormatSize((System.Drawing.Imaging.PixelFormat) pixelFormat) / 8;
                 var imageBufferLength = bitmapData.Stride;
                 var imageHeight = element.Bitmap.Height;
 
-                var rowLength = element.Bitmap.Width * format;
+                var rowLength = element.Bitmap.Width * bytesPerPixel;
 
                 for (var y = 0; y < imageHeight && y * rowLength < b.Length; y++)
                 {

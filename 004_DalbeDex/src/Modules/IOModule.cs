@@ -259,9 +259,9 @@ namespace DalbeDex.Modules
 
             public object Get(string path)
             {
-                if (_json.SelectToken(path) is JValue write)
+                if (_json.SelectToken(path) is JValue value)
                 {
-                    return write.Value;
+                    return value.Value;
                 }
                 return null;
             }

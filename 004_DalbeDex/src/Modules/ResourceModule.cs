@@ -31,14 +31,14 @@ namespace DalbeDex.Modules
         {
             using (StreamReader reader = new StreamReader(Platform.Context.Folder.GetPath(fileName)))
             {
-                JObject text = JObject.Parse(reader.ReadToEnd());
+                JObject newRoot = JObject.Parse(reader.ReadToEnd());
                 if (_root == null)
                 {
-                    _root = text;
+                    _root = newRoot;
                 }
                 else
                 {
-                    _root.Merge(text, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                    _root.Merge(newRoot, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
                 }
                 Changed?.Invoke(this, EventArgs.Empty);
             }
