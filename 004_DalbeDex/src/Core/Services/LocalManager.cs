@@ -618,10 +618,10 @@ namespace DalbeDex.Core.Services
             var remoteTypes = remote?.DeviceTypes != null ? remote.DeviceTypes : new List<DeviceType>();
 
             var localTypeFirmwares = localTypes.SelectMany(t => t.Firmwares ?? new List<DeviceFirmware>()).ToList();
-            var removeTypeFirmwares = remoteTypes.SelectMany(t => t.Firmwares ?? new List<DeviceFirmware>()).ToList();
+            var remoteTypeFirmwares = remoteTypes.SelectMany(t => t.Firmwares ?? new List<DeviceFirmware>()).ToList();
             foreach (var l in localTypeFirmwares)
             {
-                var r = this.GetByID(removeTypeFirmwares, l.ID);
+                var r = this.GetByID(remoteTypeFirmwares, l.ID);
 
                 if (r == null || r.FileVersion != l.FileVersion)
                 {
@@ -641,7 +641,7 @@ namespace DalbeDex.Core.Services
                 }
             }
 
-            foreach (var r in removeTypeFirmwares)
+            foreach (var r in remoteTypeFirmwares)
             {
                 var l = this.GetByID(localTypeFirmwares, r.ID);
 

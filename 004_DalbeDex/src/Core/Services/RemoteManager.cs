@@ -103,16 +103,16 @@ namespace DalbeDex.Core.Services
 
             using (var request = new HttpRequestMessage(HttpMethod.Get, _url + String.Join("/", path)))
             {
-                var file = await client.SendAsync(request);
+                var response = await client.SendAsync(request);
                 // A non-success status throws with the reason phrase and never creates or
                 // truncates the target file.
-                if (file.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
                     var dir = Path.GetDirectoryName(fileName);
                     if (!Directory.Exists(dir))
                         Directory.CreateDirectory(dir);
 
-                    using (var contentStream = await file.Content.ReadAsStreamAsync())
+                    using (var contentStream = await response.Content.ReadAsStreamAsync())
                     using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, LargeBufferSize, true))
                     {
                         // FileMode.Create overwrites any existing file at fileName.
@@ -121,7 +121,7 @@ namespace DalbeDex.Core.Services
                 }
                 else
                 {
-                    throw new Exception(file.ReasonPhrase);
+                    throw new Exception(response.ReasonPhrase);
                 }
             }
         }
@@ -136,10 +136,10 @@ namespace DalbeDex.Core.Services
 
             using (var request = new HttpRequestMessage(HttpMethod.Get, _host + BASE_URL_V1 + "files/" + id))
             {
-                var file = await client.SendAsync(request);
-                if (!file.IsSuccessStatusCode)
-                    throw new Exception(file.ReasonPhrase);
-                using (var contentStream = await file.Content.ReadAsStreamAsync())
+                var response = await client.SendAsync(request);
+                if (!response.IsSuccessStatusCode)
+                    throw new Exception(response.ReasonPhrase);
+                using (var contentStream = await response.Content.ReadAsStreamAsync())
                 using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, LargeBufferSize, true))
                 {
                     await contentStream.CopyToAsync(stream);
