@@ -39,8 +39,8 @@ namespace DalbeDex.Core.Events
 						// The "type" entry holds a factory object ID, so it is shown as that
 						// object's name.
 						var typeId = privateContext.GetInt32("type");
-						var obj2 = factory.Objects[typeId.Value];
-						s += obj2.Name.Value;
+						var typeObject = factory.Objects[typeId.Value];
+						s += typeObject.Name.Value;
 					}
 					else
 					{

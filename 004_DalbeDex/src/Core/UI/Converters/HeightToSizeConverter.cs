@@ -11,13 +11,13 @@ namespace DalbeDex.Core.UI.Converters {
         /// </summary>
         public override object Convert( object value, Type targetType, object parameter, CultureInfo culture ) {
             // The unboxing cast throws when the value is not a boxed double.
-            double position = (double) value;
+            double height = (double) value;
             
-            if( position <= 0 ) {
-                position = 1;
+            if( height <= 0 ) {
+                height = 1;
             }
 
-            return Scale * position;
+            return Scale * height;
         }
     }
 }
