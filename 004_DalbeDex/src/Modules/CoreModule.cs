@@ -184,7 +184,7 @@ namespace DalbeDex.Modules
         [PlatformFunction(341)]
         public double UInt16ToFloat(double obj)
         {
-            return (double)obj;
+            return obj;
         }
         [PlatformFunction(351)]
         public double Int8ToFloat(Byte obj)

@@ -158,8 +158,7 @@ namespace DalbeDex.Core.Luas
 				{
 					return WrapperConverter.ToLua(module.Platform, result);
 				}
-				result = ToLua(result, module.Platform);
-				return result;
+				return ToLua(result, module.Platform);
 			}
 			catch (Exception ex)
 			{

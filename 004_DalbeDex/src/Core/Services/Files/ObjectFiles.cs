@@ -42,8 +42,7 @@ namespace DalbeDex.Core.Services.Files
 			// Any null or empty segment yields null rather than a partial path.
 			if (ObjectFiles.IsNullOrEmpty(paths)) return null;
 
-			string path = Path.Combine(paths);
-			return path;
+			return Path.Combine(paths);
 		}
 
 		private static String CreateFolderInternal(params String[] paths)

@@ -8,9 +8,7 @@ namespace DalbeDex.Core.DataContexts.Objects.Search
     {
         protected override void SetImageContext(ImageContext image, params FileDto[] files)
         {
-            var defaultImage = GetDefaultImage();
-
-            image.ByDto(defaultImage, files);
+            image.ByDto(GetDefaultImage(), files);
         }
     }
 }
