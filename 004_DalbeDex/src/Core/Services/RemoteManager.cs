@@ -199,8 +199,6 @@ namespace DalbeDex.Core.Services
         {
             try
             {
-                TaskCompletionSource<User> result = new TaskCompletionSource<User>();
-
                 var handler = new HttpClientHandler()
                 {
                     CookieContainer = new CookieContainer(),
@@ -260,8 +258,6 @@ namespace DalbeDex.Core.Services
 		{
 			try
 			{
-				TaskCompletionSource<User> result = new TaskCompletionSource<User>();
-
 				var handler = new HttpClientHandler()
 				{
 					CookieContainer = new CookieContainer(),
@@ -358,7 +354,7 @@ namespace DalbeDex.Core.Services
         {
             try
             {
-                var version = await GetItem<PlarformVersion>(null, "version");
+                await GetItem<PlarformVersion>(null, "version");
                 return true;
             }
             catch (Exception)
