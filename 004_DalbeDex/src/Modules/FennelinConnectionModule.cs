@@ -240,12 +240,12 @@ namespace DalbeDex.Modules
             /// </summary>
             public void Read(MemoryModule.MemoryBlock block, ActionParams args)
             {
-                block.SetState(0, block.Length, 1);
+                block.SetState(0, block.Length, MemoryModule.VALID);
             }
 
             public void Write(MemoryModule.MemoryBlock block, ActionParams args)
             {
-                block.SetState(0, block.Length, 1);
+                block.SetState(0, block.Length, MemoryModule.VALID);
             }
 
             /// <summary>

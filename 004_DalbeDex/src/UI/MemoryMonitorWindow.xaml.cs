@@ -299,9 +299,9 @@ namespace DalbeDex.UI
         {
             switch(state)
             {
-                case 1:
+                case MemoryModule.VALID:
                     return VALID;
-                case 4:
+                case MemoryModule.MODIFIED:
                     return MODIFIED;
                 default:
                     return INVALID;
