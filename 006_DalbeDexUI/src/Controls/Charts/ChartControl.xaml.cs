@@ -342,20 +342,20 @@ namespace DalbeDex.UI.Controls.Charts
             container.ReleaseMouseCapture();
             if (_selectionStart.HasValue && _prev.HasValue)
             {
-                var xxx = _selectionStart.Value;
-                var yyy = _prev.Value;
+                var start = _selectionStart.Value;
+                var end = _prev.Value;
                 // A zero-width or zero-height drag is ignored.
-                if (xxx.X != yyy.X && xxx.Y != yyy.Y)
+                if (start.X != end.X && start.Y != end.Y)
                 {
                     // Dragging up and to the left (the end point above and left of the start)
                     // resets the zoom instead of zooming.
-                    if (xxx.X > yyy.X && xxx.Y > yyy.Y)
+                    if (start.X > end.X && start.Y > end.Y)
                     {
                         _screen.ResetScale();
                     }
                     else
                     {
-                        var rect = new Rect(xxx, yyy);
+                        var rect = new Rect(start, end);
                         // Boxes smaller than 25 px on either side are ignored, so a slight slip
                         // while clicking does not zoom. For example, a 100x50 box on a 500x300
                         // plot area gives zoomX 5 and zoomY 6.

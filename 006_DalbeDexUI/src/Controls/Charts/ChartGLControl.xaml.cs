@@ -202,18 +202,18 @@ namespace DalbeDex.UI.Controls.Charts
             container.ReleaseMouseCapture();
             if (_selectionStart.HasValue && _prev.HasValue)
             {
-                var xxx = _selectionStart.Value;
-                var yyy = _prev.Value;
+                var start = _selectionStart.Value;
+                var end = _prev.Value;
                 // Zero-size drags are ignored; dragging up and to the left resets the zoom.
-                if (xxx.X != yyy.X && xxx.Y != yyy.Y)
+                if (start.X != end.X && start.Y != end.Y)
                 {
-                    if (xxx.X > yyy.X && xxx.Y > yyy.Y)
+                    if (start.X > end.X && start.Y > end.Y)
                     {
                         _screen.ResetScale();
                     }
                     else
                     {
-                        var rect = new Rect(xxx, yyy);
+                        var rect = new Rect(start, end);
                         // Selections under 25 px on either side are ignored as accidental.
                         if (rect.Width >= 25 && rect.Height >= 25)
                         {
