@@ -359,7 +359,7 @@ namespace DalbeDex.UI.Controls.Charts
                         // Boxes smaller than 25 px on either side are ignored, so a slight slip
                         // while clicking does not zoom. For example, a 100x50 box on a 500x300
                         // plot area gives zoomX 5 and zoomY 6.
-                        if (rect.Width >= 25 && rect.Height >= 25)
+                        if (rect.Width >= ScreenAction.MIN_SELECTION_SIZE && rect.Height >= ScreenAction.MIN_SELECTION_SIZE)
                         {
                             var zoomX = container.ActualWidth / rect.Width;
                             var zoomY = container.ActualHeight / rect.Height;

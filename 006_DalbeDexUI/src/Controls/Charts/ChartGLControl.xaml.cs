@@ -215,7 +215,7 @@ namespace DalbeDex.UI.Controls.Charts
                     {
                         var rect = new Rect(start, end);
                         // Selections under 25 px on either side are ignored as accidental.
-                        if (rect.Width >= 25 && rect.Height >= 25)
+                        if (rect.Width >= ScreenAction.MIN_SELECTION_SIZE && rect.Height >= ScreenAction.MIN_SELECTION_SIZE)
                         {
                             var zoomX = ActualWidth / rect.Width;
                             var zoomY = ActualHeight / rect.Height;
