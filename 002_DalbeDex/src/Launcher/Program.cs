@@ -8,29 +8,29 @@ namespace DalbeDex.Launcher
     {
         private static void Main()
         {
-            var log = new FennelinFiles();
+            var files = new FennelinFiles();
 
-            if (log.Launcher?.GetExistsPath(FennelinFiles.LAUNCHER_EXE) == null)
+            if (files.Launcher?.GetExistsPath(FennelinFiles.LAUNCHER_EXE) == null)
             {
                 Logger.Error("File '" + FennelinFiles.LAUNCHER_EXE + "' not found.");
                 return;
             }
             
-            log.Tmp.Clear();
+            files.Tmp.Clear();
 
-            var pathMsiLauncher = log.Updates.GetExistsPath(FennelinFiles.LAUNCHER_MSI);
+            var pathMsiLauncher = files.Updates.GetExistsPath(FennelinFiles.LAUNCHER_MSI);
 
             if (pathMsiLauncher != null)
             {
-                Process.Start(log.Tmp.MoveFile(pathMsiLauncher));
+                Process.Start(files.Tmp.MoveFile(pathMsiLauncher));
                 return;
             }
 
-            var pathExeApp = log.App.GetExistsPath(FennelinFiles.APP_EXE);
+            var pathExeApp = files.App.GetExistsPath(FennelinFiles.APP_EXE);
 
             if (pathExeApp == null)
             {
-                var pathZipBuild = log.Launcher.GetExistsPath(FennelinFiles.BUILD_ZIP);
+                var pathZipBuild = files.Launcher.GetExistsPath(FennelinFiles.BUILD_ZIP);
 
                 if (pathZipBuild == null)
                 {
@@ -38,28 +38,28 @@ namespace DalbeDex.Launcher
                 }
                 else
                 {
-                    log.Updates.CopyFile(pathZipBuild);
+                    files.Updates.CopyFile(pathZipBuild);
                 }
             }
 
-            var pathUpdateZipBuild = log.Updates.GetExistsPath(FennelinFiles.BUILD_ZIP);
+            var pathUpdateZipBuild = files.Updates.GetExistsPath(FennelinFiles.BUILD_ZIP);
 
             if (pathUpdateZipBuild != null)
             {
-                ZipFile.ExtractToDirectory(pathUpdateZipBuild, log.Tmp.GetPath());
+                ZipFile.ExtractToDirectory(pathUpdateZipBuild, files.Tmp.GetPath());
 
-                log.App.Clear();
-                log.App.CopyFrom(log.Tmp);
-                log.Tmp.Clear();
-                log.Updates.DeleteFile(FennelinFiles.BUILD_ZIP);
+                files.App.Clear();
+                files.App.CopyFrom(files.Tmp);
+                files.Tmp.Clear();
+                files.Updates.DeleteFile(FennelinFiles.BUILD_ZIP);
             }
 
-            pathExeApp = log.App.GetExistsPath(FennelinFiles.APP_EXE);
+            pathExeApp = files.App.GetExistsPath(FennelinFiles.APP_EXE);
 
             if (pathExeApp != null)
             {
-                var path = log.App.GetPath(FennelinFiles.APP_PATH);
-                File.WriteAllText(log.App.GetPath(path), log.Launcher.GetPath() + "\n" + log.LauncherVersion);
+                var path = files.App.GetPath(FennelinFiles.APP_PATH);
+                File.WriteAllText(files.App.GetPath(path), files.Launcher.GetPath() + "\n" + files.LauncherVersion);
                 Process.Start(pathExeApp);
             }
             else
