@@ -152,13 +152,13 @@ namespace DalbeDex.UI.FennelinCanvas
         /// When a base thickness is given it replaces the element's current margin as the starting
         /// point before table values are applied.
         /// </summary>
-        public static void MarginFromLua(this FrameworkElement element, LuaTableWrapper settings, Thickness? test = null)
+        public static void MarginFromLua(this FrameworkElement element, LuaTableWrapper settings, Thickness? margin = null)
         {
             if (element == null || settings == null)
                 return;
 
-            if (test.HasValue)
-                element.Margin = GetThickness(test.Value, "margin", settings);
+            if (margin.HasValue)
+                element.Margin = GetThickness(margin.Value, "margin", settings);
             else
                 element.Margin = GetThickness(element.Margin, "margin", settings);
         }
