@@ -360,8 +360,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
         public int BufferSave(int handle, string path, LuaTableWrapper regions = null)
         {
             var physical = this.Handles.Get<Device>(handle);
-            var pt = physical.BufferSave(path, true, regions);
-            return pt;
+            return physical.BufferSave(path, true, regions);
         }
 
         [PlatformFunction]
@@ -384,8 +383,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
             {
                 // Passes false where the path-based BufferSave passes true. That flag is the only
                 // difference between saving to a chosen file and saving to a given path.
-                var pt = physical.BufferSave(dialog.FileName, false, regions);
-                return pt;
+                return physical.BufferSave(dialog.FileName, false, regions);
             }
             return 0;
         }
@@ -394,8 +392,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
         public int BufferLoad(int handle, string path, int? region = null)
         {
             var physical = this.Handles.Get<Device>(handle);
-            var pt = physical.BufferLoad(path, true, region);
-            return pt;
+            return physical.BufferLoad(path, true, region);
         }
 
         [PlatformFunction]
