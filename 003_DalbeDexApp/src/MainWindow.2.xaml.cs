@@ -17,7 +17,7 @@ namespace DalbeDex.App
             // Saved placement is applied only when an earlier session stored one; otherwise the
             // window keeps its XAML defaults.
             if (FennelinApplication.Current.Context.User.Settings.Main != null)
-                ((WindowSettings) FennelinApplication.Current.Context.User.Settings.Main).ToWindow(this);
+                FennelinApplication.Current.Context.User.Settings.Main.ToWindow(this);
 
             FennelinApplication.Current.Context.Updater.Start();
         }

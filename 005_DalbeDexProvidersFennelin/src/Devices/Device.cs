@@ -289,7 +289,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
         public void FirmwareLoad(string id, int regionHandle, string key = null)
         {
             var region = Module.Handles.Get<Region>(regionHandle);
-            var buffer = SRecToBuffer(Module.Platform.IO.FileRead(((DeviceShortContext<DeviceDto>)Module.Platform.Context).Folder.GetFirmwarePath(id, key)));
+            var buffer = SRecToBuffer(Module.Platform.IO.FileRead(Module.Platform.Context.Folder.GetFirmwarePath(id, key)));
             region.Write(buffer, region.Offset, buffer.Length);
         }
 
