@@ -772,7 +772,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
             protected override void UpdateComplete(Port port, int region, int start, int length)
             {
                 // State 1 marks the cells as synced from the device.
-                Device.Regions[region].Write(_result.ToArray(), start, length, 1);
+                Device.Regions[region].Write(_result.ToArray(), start, length, FennelinModule.REGION_VALID);
             }
             #endregion
         }
@@ -807,7 +807,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
             protected override void UpdateComplete(Port port, int region, int start, int length)
             {
                 // Only the state changes; the data already matches what was sent.
-                Device.Regions[region].SetState(start, length, 1);
+                Device.Regions[region].SetState(start, length, FennelinModule.REGION_VALID);
             }
             #endregion
         }

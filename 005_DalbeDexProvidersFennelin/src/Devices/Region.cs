@@ -64,7 +64,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
             _buffer = new State[Length];
             for (var i = 0; i < _buffer.Length; i++)
             {
-                _buffer[i] = new State {data = new byte[Bits], state = 2};
+                _buffer[i] = new State {data = new byte[Bits], state = FennelinModule.REGION_INVALID};
             }
         }
 
@@ -114,7 +114,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
         /// The whole range is marked with state, even a partial last cell whose unwritten bytes
         /// keep their old value.
         /// </summary>
-        public void Write(byte[] data, int start, int length, byte state = 4)
+        public void Write(byte[] data, int start, int length, byte state = FennelinModule.REGION_MODIFIED)
         {
             var bodySize = length/Bits;
             var tail = length%Bits;
@@ -133,7 +133,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
             }
         }
 
-        public void SetState(int start, int length, byte state = 4)
+        public void SetState(int start, int length, byte state = FennelinModule.REGION_MODIFIED)
         {
             var bodySize = length/Bits;
             if ((length%Bits) > 0) bodySize++;

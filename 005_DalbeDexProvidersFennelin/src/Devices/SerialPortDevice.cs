@@ -333,7 +333,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
 
                     // The region buffer is written only after every chunk arrives, so a failed
                     // read leaves it untouched.
-                    Regions[region].Write(arr.ToArray(), start, length, 1);
+                    Regions[region].Write(arr.ToArray(), start, length, FennelinModule.REGION_VALID);
 
                     if (callback != null)
                         Module.Platform.AddFunction(callback, null, TIMEOUT);
@@ -403,7 +403,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
                     }
 
                     // The region is marked only after all chunks are acknowledged.
-                    Regions[region].SetState(start, length, 1);
+                    Regions[region].SetState(start, length, FennelinModule.REGION_VALID);
 
                     if (callback != null)
                         Module.Platform.AddFunction(callback, null, TIMEOUT);

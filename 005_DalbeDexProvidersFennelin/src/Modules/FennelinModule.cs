@@ -509,7 +509,7 @@ namespace DalbeDex.Providers.Fennelin.Modules
         {
             var region = this.Handles.Get<Region>(handle);
             // ToByteArray takes exactly length bytes from the Lua table.
-            region.Write(buffer.ToByteArray(length), start, length, 4);
+            region.Write(buffer.ToByteArray(length), start, length, REGION_MODIFIED);
         }
 
         [PlatformFunction]
