@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using DalbeDex.Core.Luas;
 using DalbeDex.Platforms;
+using DalbeDex.UI.FennelinCanvas;
 using DalbeDex.Utils;
 
 namespace DalbeDex.UI.Controls
@@ -200,13 +201,13 @@ namespace DalbeDex.UI.Controls
 			{
 				switch (n1)
 				{
-					case 4/*CENTER*/:
+					case UIModule.ALIGN_CENTER:
 						button.VerticalAlignment = System.Windows.VerticalAlignment.Center;
 						break;
-					case 8/*TOP*/:
+					case UIModule.ALIGN_TOP:
 						button.VerticalAlignment = System.Windows.VerticalAlignment.Top;
 						break;
-					case 16/*BOTTOM*/:
+					case UIModule.ALIGN_BOTTOM:
 						button.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
 						break;
 				}
@@ -217,13 +218,13 @@ namespace DalbeDex.UI.Controls
 			{
 				switch (n2)
 				{
-					case 4/*CENTER*/:
+					case UIModule.ALIGN_CENTER:
 						button.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
 						break;
-					case 2/*RIGHT*/:
+					case UIModule.ALIGN_RIGHT:
 						button.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
 						break;
-					case 1/*LEFT*/:
+					case UIModule.ALIGN_LEFT:
 						button.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
 						break;
 				}

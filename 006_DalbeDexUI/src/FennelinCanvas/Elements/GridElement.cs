@@ -48,13 +48,13 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             {
                 switch (scrollVertical.Value)
                 {
-                    case 0:
+                    case UIModule.SCROLL_NONE:
                         Element.ScrollViewer.VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Hidden;
                         break;
-                    case 1:
+                    case UIModule.SCROLL_VISIBLE:
                         Element.ScrollViewer.VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Visible;
                         break;
-                    case 2:
+                    case UIModule.SCROLL_AUTO:
                         Element.ScrollViewer.VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Auto;
                         break;
                 }
@@ -65,13 +65,13 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             {
                 switch (scrollHorizontal.Value)
                 {
-                    case 0:
+                    case UIModule.SCROLL_NONE:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Hidden;
                         break;
-                    case 1:
+                    case UIModule.SCROLL_VISIBLE:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Visible;
                         break;
-                    case 2:
+                    case UIModule.SCROLL_AUTO:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Auto;
                         break;
                 }

@@ -47,13 +47,13 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             {
                 switch (scrollVertical.Value)
                 {
-                    case 0:
+                    case UIModule.SCROLL_NONE:
                         Element.ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
                         break;
-                    case 1:
+                    case UIModule.SCROLL_VISIBLE:
                         Element.ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
                         break;
-                    case 2:
+                    case UIModule.SCROLL_AUTO:
                         Element.ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
                         break;
                 }
@@ -64,13 +64,13 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
             {
                 switch (scrollHorizontal.Value)
                 {
-                    case 0:
+                    case UIModule.SCROLL_NONE:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden;
                         break;
-                    case 1:
+                    case UIModule.SCROLL_VISIBLE:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Visible;
                         break;
-                    case 2:
+                    case UIModule.SCROLL_AUTO:
                         Element.ScrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                         break;
                 }

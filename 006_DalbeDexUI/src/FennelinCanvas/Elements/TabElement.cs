@@ -32,10 +32,10 @@ namespace DalbeDex.UI.FennelinCanvas.Elements
                 // placement.
                 switch (headerPlacement.Value)
                 {
-                    case 1: Element.TabStripPlacement = Dock.Left; break;
-                    case 2: Element.TabStripPlacement = Dock.Right; break;
-                    case 3: Element.TabStripPlacement = Dock.Top; break;
-                    case 4: Element.TabStripPlacement = Dock.Bottom; break;
+                    case UIModule.DOCK_LEFT: Element.TabStripPlacement = Dock.Left; break;
+                    case UIModule.DOCK_RIGHT: Element.TabStripPlacement = Dock.Right; break;
+                    case UIModule.DOCK_TOP: Element.TabStripPlacement = Dock.Top; break;
+                    case UIModule.DOCK_BOTTOM: Element.TabStripPlacement = Dock.Bottom; break;
                 }
             }
 
