@@ -43,9 +43,9 @@ namespace DalbeDex.Core.Modules._Experemental.SP.Types
 
         protected override void ToBytesInternal(byte[] data, double value)
         {
-            // Rounds to the nearest hundredth and casts to short, so -1.00 is written as 0xFF9C.
-            // That pattern reads back as 654.36, not -1.00.
-            var result = (short)Math.Round(value * 100);
+            // Rounds to the nearest hundredth and keeps the low 16 bits, so -1.00 is written as
+            // 0xFF9C. That pattern reads back as 654.36, not -1.00.
+            var result = (int)Math.Round(value * 100);
             data[0] = unchecked((byte)result);
             data[1] = unchecked((byte)(result >> 8));
         }
