@@ -81,7 +81,7 @@ namespace DalbeDex.UI.Controls
 				object value = _validator.StringToValue(_textBox.Text);
 				_validator.Validate(value);
 
-				if (_value != value)
+				if (!object.Equals(_value, value))
 				{
 					_value = value;
 					_textBox.Text = _validator.ValueToString(value);
