@@ -115,6 +115,25 @@ namespace DalbeDex.Providers.Fennelin.Devices
         }
 
 
+        /// <summary>
+        /// Leftover bytes from a failed exchange are dropped so the next attempt does not read
+        /// them as its reply.
+        /// </summary>
+        private void DiscardFailedExchange(Exception e)
+        {
+            try
+            {
+                _serialPort.DiscardInBuffer();
+                _serialPort.DiscardOutBuffer();
+                Console.WriteLine(e);
+            }
+            catch (Exception d)
+            {
+                Console.WriteLine("discard error", d);
+            }
+        }
+
+
         private byte[] ReadPacket(int region, int start, int length)
         {
             lock (_serialPort)
@@ -160,18 +179,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
                     }
                     catch (Exception e)
                     {
-                        try
-                        {
-                            // Leftover bytes from a failed exchange are dropped so the next
-                            // attempt does not read them as its reply.
-                            _serialPort.DiscardInBuffer();
-                            _serialPort.DiscardOutBuffer();
-                            Console.WriteLine(e);
-                        }
-                        catch (Exception d)
-                        {
-                            Console.WriteLine("discard error", d);
-                        }
+                        DiscardFailedExchange(e);
                     }
                 }
             }
@@ -229,18 +237,7 @@ namespace DalbeDex.Providers.Fennelin.Devices
                     }
                     catch (Exception e)
                     {
-                        try
-                        {
-                            // Leftover bytes from a failed exchange are dropped so the next
-                            // attempt does not read them as its reply.
-                            _serialPort.DiscardInBuffer();
-                            _serialPort.DiscardOutBuffer();
-                            Console.WriteLine(e);
-                        }
-                        catch (Exception d)
-                        {
-                            Console.WriteLine("discard error", d);
-                        }
+                        DiscardFailedExchange(e);
                     }
                 }
             }
