@@ -342,7 +342,7 @@ namespace DalbeDex.Modules
         private bool ValidateAccess(string path)
         {
             var fullPath = System.IO.Path.GetFullPath(path);
-            var root = System.IO.Path.GetFullPath(Platform.Context.Folder.UserData.GetPath());
+            var root = System.IO.Path.GetFullPath(Platform.Context.Folder.UserData.GetPath()) + System.IO.Path.DirectorySeparatorChar;
             if (!fullPath.ToLower().StartsWith(root.ToLower()))
                 return false;
             return true;

@@ -197,6 +197,9 @@ namespace DalbeDex.Core.Modules._Experemental.FS
                 return; 
             if (args.Callback == null)
                 return;
+            // The user data folder itself may be searched, as well as any folder inside it.
+            if (GetFullPath(path).ToLower() != Factory.Platform.Context.Folder.UserData.GetPath().ToLower())
+                ValidatePathAccess(path);
             path = GetFullPath(path);
             bool found = false;
             if (args.Folders)
@@ -371,7 +374,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS
             path = GetFullPath(path);
             var rootPath = Factory.Platform.Context.Folder.UserData.GetPath().ToLower();
             var curPath = path.ToLower();
-            if (!curPath.StartsWith(rootPath) || rootPath == curPath)
+            if (!curPath.StartsWith(rootPath + System.IO.Path.DirectorySeparatorChar) || rootPath == curPath)
             {
                 throw SPErrModule.AccessDenied(path);
             }
