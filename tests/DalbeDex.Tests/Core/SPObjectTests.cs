@@ -17,6 +17,8 @@ using DalbeDex.Core.Modules._Experemental.Connections;
 using DalbeDex.Core.Modules._Experemental.Errors;
 using DalbeDex.Core.Modules._Experemental.Fennelin;
 using DalbeDex.Core.Modules._Experemental.FS;
+using DalbeDex.Core.Modules._Experemental.FS.Args;
+using DalbeDex.Core.Modules._Experemental.FS.Objects;
 using DalbeDex.Core.Modules._Experemental.Objects;
 using DalbeDex.Core.Modules._Experemental.SP;
 using DalbeDex.Core.Modules._Experemental.Streams;
@@ -240,6 +242,31 @@ namespace DalbeDex.Tests.Core
 
             ModulesWithoutUI.WaitFor(() => _sp.Events(SPStreamModule.ON_READ).Length == 1);
             Assert.Equal(new byte[] { 0, 6, 7, 8 }, target.Buffer);
+        }
+
+        [Fact]
+        public void TextFile_SeekMovesByCharactersPastWrittenAndBufferedText()
+        {
+            var path = System.IO.Path.GetTempFileName();
+            var file = new SP_FS_TEXT_FILE(_sp);
+            // SP_FS_File_Open opens the stream as here; its file dialog code does not load under Mono.
+            typeof(SPFSFile).GetField("_file", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(file, new System.IO.FileStream(path, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite));
+            try
+            {
+                file.WriteLine(new SPFSTextWriteArgs { Value = "first" });
+                file.WriteLine(new SPFSTextWriteArgs { Value = "second" });
+
+                file.Seek(new SPFSSeekArgs { Offset = 0, Origin = SPFSModule.SEEK_ORIGIN_BEGIN });
+                Assert.Equal("first", file.ReadLine());
+                file.Seek(new SPFSSeekArgs { Offset = 3, Origin = SPFSModule.SEEK_ORIGIN_BEGIN });
+                Assert.Equal("st", file.ReadLine());
+            }
+            finally
+            {
+                file.Dispose();
+                System.IO.File.Delete(path);
+            }
         }
     }
 }

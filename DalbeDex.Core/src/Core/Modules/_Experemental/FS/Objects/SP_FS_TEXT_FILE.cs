@@ -59,12 +59,14 @@ namespace DalbeDex.Core.Modules._Experemental.FS.Objects {
                 }
             }
 
-            // Offset is in characters, scaled by the maximum bytes per character; for UTF8, an
-            // offset of 3 becomes 3 * GetMaxByteCount(1) bytes.
+            // Offset is in characters, one byte each: ASCII has no other, and UTF8 stores its
+            // ASCII range so too.
             var offset = args.Offset == null ? 0 : args.Offset.Value;
-            // Data buffered in an existing reader is not discarded, so reads after a seek can
-            // return stale text.
-            Stream.Seek(offset * _textEncoding.GetMaxByteCount(1), origin);
+            // Text the writer holds goes out at the old position, and the reader's buffer is
+            // dropped, so the next read starts at the new one.
+            _streamWriter?.Flush();
+            _streamReader?.DiscardBufferedData();
+            Stream.Seek(offset, origin);
         }
 
         /// <summary>
