@@ -68,12 +68,12 @@ namespace DalbeDex.App.DataContext
                 // still reaches the caller.
                 if (HasError)
                 {
-                    Icon = FontAwesomeIcon.CheckCircle;
+                    Icon = FontAwesomeIcon.ExclamationCircle;
                     Brush = Brushes.Red;
                 }
                 else
                 {
-                    Icon = FontAwesomeIcon.ExclamationCircle;
+                    Icon = FontAwesomeIcon.CheckCircle;
                     Brush = Brushes.Green;
                 }
 
