@@ -115,10 +115,13 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Buttons
             set => Content.Foreground = value;
         }
 
+        /// <summary>
+        /// There is no selection to colour, so setting this leaves the foreground as it is.
+        /// </summary>
         public Brush SelectionColor
         {
             get => Content.Foreground;
-            set => Content.Foreground = value;
+            set { }
         }
 
         /// <summary>

@@ -120,10 +120,13 @@ namespace DalbeDex.Core.Modules._Experemental.UI.Controls.Labels
             set => Content.Foreground = value;
         }
 
+        /// <summary>
+        /// There is no selection to colour, so setting this leaves the foreground as it is.
+        /// </summary>
         public Brush SelectionColor
         {
             get => Content.Foreground;
-            set => Content.Foreground = value;
+            set { }
         }
 
         public override VerticalAlignment VerticalContentAlignment
