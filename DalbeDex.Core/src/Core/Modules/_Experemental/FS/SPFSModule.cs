@@ -198,8 +198,7 @@ namespace DalbeDex.Core.Modules._Experemental.FS
             if (args.Callback == null)
                 return;
             // The user data folder itself may be searched, as well as any folder inside it.
-            if (GetFullPath(path).ToLower() != Factory.Platform.Context.Folder.UserData.GetPath().ToLower())
-                ValidatePathAccess(path);
+            ValidatePathAccess(path, rootAllowed: true);
             path = GetFullPath(path);
             bool found = false;
             if (args.Folders)
@@ -369,12 +368,12 @@ namespace DalbeDex.Core.Modules._Experemental.FS
         #endregion
 
         #region API_FUNCTIONS
-        public void ValidatePathAccess(string path)
+        public void ValidatePathAccess(string path, bool rootAllowed = false)
         {
             path = GetFullPath(path);
             var rootPath = Factory.Platform.Context.Folder.UserData.GetPath().ToLower();
             var curPath = path.ToLower();
-            if (!curPath.StartsWith(rootPath + System.IO.Path.DirectorySeparatorChar) || rootPath == curPath)
+            if (!curPath.StartsWith(rootPath + System.IO.Path.DirectorySeparatorChar) && !(rootAllowed && rootPath == curPath))
             {
                 throw SPErrModule.AccessDenied(path);
             }
